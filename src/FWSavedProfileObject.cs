@@ -2,6 +2,7 @@ using System;
 using System.Xml.Serialization;
 using System.Globalization;
 using System.Collections.Generic;
+using VellaZa;
 
 
 namespace Meltazo

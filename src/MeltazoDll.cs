@@ -1,15 +1,10 @@
-using CTBandGui;
-using CTCommonGUI.CommonResource;
 using VellaZa;
-using GoogleAnalyticsTracker.Core;
 using System;
 using System.Collections;
 using System.IO.Compression;
 using System.Linq;
 using System.Runtime.InteropServices.ComTypes;
 using System.Security.Principal;
-using System.Windows;
-using System.Windows.Forms;
 
 namespace Meltazo
 {

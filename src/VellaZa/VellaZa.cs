@@ -2,12 +2,6 @@ using System.Runtime.InteropServices;
 
 namespace VellaZa
 {
-    /// <summary>
-    /// TypeIdentifier with the shared GUID marks each type as an embedded interop type; the runtime
-    /// matches it by this GUID and name, so changing either string breaks type equivalence with the
-    /// native component's type library.
-    /// </summary>
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamSurroundType")]
     public enum _etParamSurroundType
     {
         /// <summary>
@@ -17,14 +11,12 @@ namespace VellaZa
         /// </summary>
         eParamSurroundType_Active = 0,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamUSBPowerOverdrive")]
     public enum _etParamUSBPowerOverdrive
     {
         eParamUSBPowerOverdrive_Enable = 0,
         eParamUSBPowerOverdrive_OffCurrent = 1,
         eParamUSBPowerOverdrive_OnCurrent = 2,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamLEDControl")]
     public enum _etParamLEDControl
     {
         eParamLEDControl_OnOff = 0,
@@ -32,7 +24,6 @@ namespace VellaZa
         eParamLEDIntensity = 2,
         eParamLEDPulsation = 3,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamGraphicEQ")]
     public enum _etParamGraphicEQ
     {
         eParamGraphicEQ_Enable = 0,
@@ -58,7 +49,6 @@ namespace VellaZa
         eParamGraphicEQ_SavePreset = 0x103,
         eParamGraphicEQ_RemovePreset = 0x104,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamHWProfileControl")]
     public enum _etParamHWProfileControl
     {
         eParamNumHWProfileTHX = 0,
@@ -67,7 +57,6 @@ namespace VellaZa
         eParamLoadHWProfileTHX = 3,
         eParamQueryHWProfileTHX = 4,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamLineNoiseReduction")]
     public enum _etParamLineNoiseReduction
     {
         /// <summary>
@@ -76,7 +65,6 @@ namespace VellaZa
         /// </summary>
         eParamLineNoiseReduction_Invalid = -1,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamMeltazoDeviceControl")]
     public enum _etParamMeltazoDeviceControl
     {
         eParamMeltazoDeviceControl_LineOutConfig = 0,
@@ -102,7 +90,6 @@ namespace VellaZa
         eParamMeltazoDeviceControl_FirmwareVersionString = 20,
         eParamMeltazoDeviceControl_FirmwareVersionStringEx = 21,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamMiscellaneous")]
     public enum _etParamMiscellaneous
     {
         eParamMiscellaneous_SingleCommand = 0,
@@ -110,13 +97,11 @@ namespace VellaZa
         eParamMiscellaneous_XPlusModeEnable = 2,
         eParamMiscellaneous_APOEnable = 3,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamPitchShift")]
     public enum _etParamPitchShift
     {
         eParamPitchShift_Enable = 0,
         eParamPitchShift_ShiftFactor = 1,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamProcessingControl")]
     public enum _etParamProcessingControl
     {
         eParamProcessingControl_SpeakerConfig = 0,
@@ -140,12 +125,10 @@ namespace VellaZa
         eParamProcessingControl_EnumSpeakersOutputTarget = 18,
         eParamProcessingControl_SpeakersOutputTarget = 19,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamProductInfo")]
     public enum _etParamProductInfo
     {
         eParamProductInfo_GUID = 0,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamReverb")]
     public enum _etParamReverb
     {
         eParamReverb_Enable = 0,
@@ -186,25 +169,21 @@ namespace VellaZa
         eParamReverb_SavePreset = 0x103,
         eParamReverb_RemovePreset = 0x104,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamSimpleSurround")]
     public enum _etParamSimpleSurround
     {
         eParamSimpleSurround_Enable = 0,
         eParamSimpleSurround_Level = 1,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamSirenControl")]
     public enum _etParamSirenControl
     {
         eParamSirenControl_Enable = 0,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamSmartVolume")]
     public enum _etParamSmartVolume
     {
         eParamSmartVolume_Enable = 0,
         eParamSmartVolume_Strength = 1,
         eParamSmartVolume_Mode = 2,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamSpeakerCalibrator")]
     public enum _etParamSpeakerCalibrator
     {
         eParamSpeakerCalibrator_CenterEQ = 0,
@@ -240,7 +219,6 @@ namespace VellaZa
         /// </summary>
         eParamSpeakerCalibrator_MaxSpeakerDistance = 256,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamSpeakerEnhancement")]
     public enum _etParamSpeakerEnhancement
     {
         /// <summary>
@@ -253,7 +231,6 @@ namespace VellaZa
         eParamSpeakerEnhancement_EnumPresetV2 = 3,
         eParamSpeakerEnhancement_Preset = 4,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamSystemMicrophoneConfig")]
     public enum _etParamSystemMicrophoneConfig
     {
         eParamSystemMicrophoneConfig_EnumMicrophoneSource = 0,
@@ -261,7 +238,6 @@ namespace VellaZa
         eParamSystemMicrophoneConfig_Mic1Type = 2,
         eParamSystemMicrophoneConfig_Mic2Type = 3,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamType")]
     public enum _etParamType
     {
         /// <summary>
@@ -276,14 +252,12 @@ namespace VellaZa
         eParamType_Select = 4,
         eParamType_VarSize = 5,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamVIP_AEC")]
     public enum _etParamVIP_AEC
     {
         eParamVIP_AEC_Enable = 0,
         eParamVIP_AEC_Acoust_DelayMs = 1,
         eParamVIP_AEC_AutoDelay_Enable = 2,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamVIP_DualMicEndFiring")]
     public enum _etParamVIP_DualMicEndFiring
     {
         /// <summary>
@@ -291,7 +265,6 @@ namespace VellaZa
         /// </summary>
         eParamVIP_DualMicEndFiring_Invalid = -1,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamVIP_MicArray")]
     public enum _etParamVIP_MicArray
     {
         eParamVIP_MicArray_Enable = 0,
@@ -299,7 +272,6 @@ namespace VellaZa
         eParamVIP_MicArray_WedgeAngle = 2,
         eParamVIP_MicArray_SourceAngle = 3,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamVIP_MicEQ")]
     public enum _etParamVIP_MicEQ
     {
         eParamVIP_MicEQ_Enable = 0,
@@ -334,25 +306,21 @@ namespace VellaZa
         eParamVIP_MicEQ_SavePreset = 0x103,
         eParamVIP_MicEQ_RemovePreset = 0x104,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamVIP_MicSmartVolume")]
     public enum _etParamVIP_MicSmartVolume
     {
         eParamVIP_MicSmartVolume_Enable = 0,
         eParamVIP_MicSmartVolume_Strength = 1,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamVIP_NoiseReduction")]
     public enum _etParamVIP_NoiseReduction
     {
         eParamVIP_NoiseReduction_Enable = 0,
         eParamVIP_NoiseReduction_Strength = 1,
         eParamVIP_NoiseReduction_StrengthV2 = 2,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamVIP_Silencer")]
     public enum _etParamVIP_Silencer
     {
         eParamVIP_Silencer_Enable = 0,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamVIP_VoiceFX")]
     public enum _etParamVIP_VoiceFX
     {
         eParamVIP_VoiceFX_Enable = 0,
@@ -370,19 +338,16 @@ namespace VellaZa
         eParamVIP_VoiceFX_SavePreset = 0x103,
         eParamVIP_VoiceFX_RemovePreset = 0x104,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamWaveTest")]
     public enum _etParamWaveTest
     {
         eParamWaveTest_SpeakerWhiteNoiseTest = 0,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamXBass")]
     public enum _etParamXBass
     {
         eParamXBass_Enable = 0,
         eParamXBass_Strength = 1,
         eParamXBass_Freq_Hz = 2,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etParamXena2Control")]
     public enum _etParamXena2Control
     {
         eParamXena2Control_SlotcardStatus = 0,
@@ -398,7 +363,6 @@ namespace VellaZa
         eParamXena2Control_TxVersion = 10,
         eParamXena2Control_RxVersion = 11,
     }
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._etRestoreState")]
     public enum _etRestoreState
     {
         /// <summary>
@@ -414,7 +378,6 @@ namespace VellaZa
     /// field offsets and corrupts every field after the first.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack = 4)]
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._stAssociatedDeviceInfo")]
     public struct _stAssociatedDeviceInfo
     {
         public int index;
@@ -438,14 +401,12 @@ namespace VellaZa
     /// from that feature's own parameter enum, such as _etParamReverb.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack = 4)]
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._stCallbackParam")]
     public struct _stCallbackParam
     {
         public _etFeature featureId;
         public uint paramId;
     }
     [StructLayout(LayoutKind.Sequential, Pack = 4)]
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._stContextInfo")]
     public struct _stContextInfo
     {
         public _etContext contextId;
@@ -457,7 +418,6 @@ namespace VellaZa
         public sbyte[] szDescription;
     }
     [StructLayout(LayoutKind.Sequential, Pack = 4)]
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._stDirectMonitorInputSourceInfo")]
     public struct _stDirectMonitorInputSourceInfo
     {
         public int index;
@@ -473,21 +433,18 @@ namespace VellaZa
         public int state;
     }
     [StructLayout(LayoutKind.Sequential, Pack = 4)]
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._stEnumMultiplexInputItemsData")]
     public struct _stEnumMultiplexInputItemsData
     {
         public int index;
         public uint dwItem;
     }
     [StructLayout(LayoutKind.Sequential, Pack = 4)]
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._stEnumMultiplexOutputsItemsData")]
     public struct _stEnumMultiplexOutputsItemsData
     {
         public int index;
         public uint dwItem;
     }
     [StructLayout(LayoutKind.Sequential, Pack = 4)]
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._stEnumSpeakerConfigData")]
     public struct _stEnumSpeakerConfigData
     {
         public int index;
@@ -498,7 +455,6 @@ namespace VellaZa
     /// displayName and imageFile.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack = 4)]
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._stEnumSpeakerEnhancementPreset")]
     public struct _stEnumSpeakerEnhancementPreset
     {
         public _stSpeakerEnhancementPreset SEPreset;
@@ -512,7 +468,6 @@ namespace VellaZa
     /// line up at the same offsets in both versions.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack = 4)]
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._stEnumSpeakerEnhancementPresetV2")]
     public struct _stEnumSpeakerEnhancementPresetV2
     {
         public _stSpeakerEnhancementPreset SEPreset;
@@ -523,7 +478,6 @@ namespace VellaZa
         public uint presetId;
     }
     [StructLayout(LayoutKind.Sequential, Pack = 4)]
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._stEventInfo")]
     public struct _stEventInfo
     {
         /// <summary>
@@ -538,7 +492,6 @@ namespace VellaZa
         public _utEventData eventData;
     }
     [StructLayout(LayoutKind.Sequential, Pack = 4)]
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._stFeatureInfo")]
     public struct _stFeatureInfo
     {
         public _etFeature featureId;
@@ -551,7 +504,6 @@ namespace VellaZa
         public sbyte[] szVersion;
     }
     [StructLayout(LayoutKind.Sequential, Pack = 4)]
-    [TypeIdentifier("6712a0a7-c487-4a22-bb44-8a57d03265d8", "VellaZa._stHardwareInfo")]
     public struct _stHardwareInfo
     {
         /// <summary>
