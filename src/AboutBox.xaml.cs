@@ -113,7 +113,7 @@ namespace Meltazo
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
             // Opens the link in the default browser.
-            System.Diagnostics.Process.Start(e.Uri.AbsoluteUri);
+            MeltazoUtil.ProcessStart(e.Uri.AbsoluteUri);
         }
     }
 }

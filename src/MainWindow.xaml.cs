@@ -1109,7 +1109,7 @@ namespace Meltazo
                     if (CurrentPageIndex == NoMenuTabIndex)
                         CurrentPageIndex = MB5MenuTabIndex.Profile;
                     MB5MenuPageList[(int)CurrentPageIndex] = null; //force it re-create
-                    CurrentTabPage = GetMB5MenuPage(CurrentPageIndex, true);
+                    CurrentTabPage = GetMB5MenuPage(CurrentPageIndex, false);
                     MenuFrame.Navigate(CurrentTabPage);
                 }
             }
