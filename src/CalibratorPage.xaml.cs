@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using Creative.AudioAlgorithm;
-using Creative.BlasterX;
 
 namespace Meltazo
 {

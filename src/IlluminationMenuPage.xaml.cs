@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Creative.BlasterX;
 
 using System.Windows.Media;
 

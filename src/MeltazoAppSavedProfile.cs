@@ -9,7 +9,6 @@ using System.Windows.Threading;
 using System.Windows.Documents;
 using System.Windows.Controls;
 using System.Text;
-using CTAudioLibLib;
 using System.Globalization;
 
 namespace Meltazo

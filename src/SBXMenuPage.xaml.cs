@@ -1,4 +1,3 @@
-using GoogleAnalytics.Core.Enums;
 using System;
 using System.Collections.Generic;
 using System.Windows;
