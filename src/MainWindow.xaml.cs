@@ -928,7 +928,15 @@ namespace Meltazo
                 // For this product, a license status of 0 means not activated. The app exits
                 // whether or not the user opens activation.
                 var strLicenseID = ProductInfo.GetLicenseID();
-                int serialStatus = IsLicenseValid1(strLicenseID);
+                int serialStatus = 0;
+                try
+                {
+                    serialStatus = IsLicenseValid1(strLicenseID);
+                }
+                catch (DllNotFoundException)
+                {
+                    // Without the licence library the product counts as not activated.
+                }
                 if (serialStatus == 0)
                 {
                     if (MessageBox.Show(this, GetResourceString("resStrErrProductNotActivated"), App.AppTitle, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
