@@ -108,7 +108,7 @@ namespace Meltazo
             DeviceNotifyProc = new MeltazoLegacy.PFNCTREGISTERNOTIFYPROC(DeviceNotifyProcedure);
             WindowsPlaybackVolumeCallbackProc = new MeltazoLegacy.PFNCTREGISTERVOLUMEPROC(WindowsPlaybackVolumeCallbackProcedure);
 
-            MeltazoProductID dwMeltazoProductID = UtilsLib.ProductInfo.GetMeltazoProductID();
+            MeltazoProductID dwMeltazoProductID = ProductInfo.GetMeltazoProductID();
 
             DeviceNotifyRegistered = MeltazoLegacy.CSCTRegisterNotificationCallback(DeviceNotifyProc, 0, ref DeviceNotifyHandle) == MeltazoLegacy.CTAUDENDPOINTRESULT.CTAUDENDPOINTRESULT_Success;
         }
@@ -177,7 +177,7 @@ namespace Meltazo
             // On products other than BlasterX, the Windows default console render endpoint is
             // looked up here. On BlasterX, the endpoint must already have been set through
             // UpdateWindowsPlaybackEndptID, and if it is still empty this returns false.
-            if (UtilsLib.ProductInfo.GetMeltazoProductID() != MeltazoProductID.BlasterX)
+            if (ProductInfo.GetMeltazoProductID() != MeltazoProductID.BlasterX)
             {
                 WindowsPlaybackEndptID = MalLgcyLib.GetWindowDefaultEndpointID(
                     MeltazoLegacy.CTAUDENDPOINTDATAFLOW.CTAUDENDPOINTDATAFLOW_Render, MeltazoLegacy.CTAUDENDPOINTROLE.CTAUDENDPOINTROLE_Console);
