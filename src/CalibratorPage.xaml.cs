@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using VellaZa;
 
-using Creative.AudioAlgorithm;
-using Creative.BlasterX;
 
 namespace Meltazo
 {
