@@ -192,11 +192,7 @@ namespace Meltazo
 
         private void btnEQRemovePreset_Click(object sender, RoutedEventArgs e)
         {
-            if (MeltazoUtil.ShowMessageBox(string.Format(MeltazoUtil.GetResourceString("resStrAreYouSure"), cboxEQPreset.SelectedItem),
-                App.AppTitle, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
-            {
-                MalCtrl.RemovePreset(MeltazoControlID.EqualizerRemovePreset, (uint)cboxEQPreset.SelectedIndex);
-            }
+            MalCtrl.RemovePreset(MeltazoControlID.EqualizerRemovePreset, (uint)cboxEQPreset.SelectedIndex);
         }
     }
 }

@@ -197,11 +197,7 @@ namespace Meltazo
 
         private void btnVoiceFXRemovePreset_Click(object sender, RoutedEventArgs e)
         {
-            if (MeltazoUtil.ShowMessageBox(string.Format(MeltazoUtil.GetResourceString("resStrAreYouSure"), cboxVoiceFXPreset.SelectedItem),
-                App.AppTitle, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
-            {
-                MalCtrl.RemovePreset(MeltazoControlID.MicVoiceFXRemovePreset, (uint)cboxVoiceFXPreset.SelectedIndex);
-            }
+            MalCtrl.RemovePreset(MeltazoControlID.MicVoiceFXRemovePreset, (uint)cboxVoiceFXPreset.SelectedIndex);
         }
     }
 }
