@@ -192,7 +192,7 @@ namespace Meltazo
 
         private void btnEQRemovePreset_Click(object sender, RoutedEventArgs e)
         {
-            MalCtrl.RemovePreset(MeltazoControlID.EqualizerRemovePreset, (uint)cboxEQPreset.SelectedIndex);
+            MalCtrl.SetParamInt(MeltazoControlID.EqualizerRemovePreset, (uint)cboxEQPreset.SelectedIndex);
         }
     }
 }

@@ -197,7 +197,7 @@ namespace Meltazo
 
         private void btnVoiceFXRemovePreset_Click(object sender, RoutedEventArgs e)
         {
-            MalCtrl.RemovePreset(MeltazoControlID.MicVoiceFXRemovePreset, (uint)cboxVoiceFXPreset.SelectedIndex);
+            MalCtrl.SetParamInt(MeltazoControlID.MicVoiceFXRemovePreset, (uint)cboxVoiceFXPreset.SelectedIndex);
         }
     }
 }
