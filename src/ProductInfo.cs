@@ -1,4 +1,3 @@
-using CTSwUpd;
 using System;
 using System.Windows;
 
