@@ -62,7 +62,7 @@ namespace Meltazo
 
         private String RegStrLastHeadphoneLoad = "LastHeadphoneLoad";
 
-        private List<VellaZa.VellaZa._stEnumSpeakerEnhancementPreset> mSpkEnhancementList = new List<VellaZa.VellaZa._stEnumSpeakerEnhancementPreset>();
+        private List<VellaZa._stEnumSpeakerEnhancementPreset> mSpkEnhancementList = new List<VellaZa._stEnumSpeakerEnhancementPreset>();
 
         private bool isFirstTimePickOver = false;
 
@@ -269,13 +269,13 @@ namespace Meltazo
                         {
                             PlayFL = true;
                             imgSpeakerFrontLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLSpkOffDown");
-                            ctSpeakers.TestOneSpeaker((uint)VellaZa.CTSpeakers._eChLayout.kSpeakerPos_FL);
+                            ctSpeakers.TestOneSpeaker((uint)CTSpeakers._eChLayout.kSpeakerPos_FL);
                         }
                         if (((Image)sender) == imgSpeakerFrontRight)
                         {
                             PlayFR = true;
                             imgSpeakerFrontRight.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFRSpkOffDown");
-                            ctSpeakers.TestOneSpeaker((uint)VellaZa.CTSpeakers._eChLayout.kSpeakerPos_FR);
+                            ctSpeakers.TestOneSpeaker((uint)CTSpeakers._eChLayout.kSpeakerPos_FR);
                         }
                     }
                     else
@@ -291,7 +291,7 @@ namespace Meltazo
                                 imgSpeakerFrontLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLHeadphoneOffDown");
                             else
                                 imgSpeakerFrontLeft.Source = MeltazoUtil.GetResourceImageBrush("ImageSpeakerSetupBtnFLSpkOffDown");
-                            ctSpeakers.TestOneSpeaker((uint)VellaZa.CTSpeakers._eChLayout.kSpeakerPos_FL);
+                            ctSpeakers.TestOneSpeaker((uint)CTSpeakers._eChLayout.kSpeakerPos_FL);
                         }
                         if (((Image)sender) == imgSpeakerFrontRight)
                         {
@@ -734,7 +734,7 @@ namespace Meltazo
             cboxSelectSpeaker.SelectedIndex = -1;
             cboxSelectSpeaker.Items.Clear();
 
-            List<VellaZa.VellaZa._stEnumSpeakerConfigData> spkConfigList = new List<VellaZa.VellaZa._stEnumSpeakerConfigData>();
+            List<VellaZa._stEnumSpeakerConfigData> spkConfigList = new List<VellaZa._stEnumSpeakerConfigData>();
             if (MeltazoCtrl.GetSpkConfigList(MeltazoControlID.SpkEnumSpkConfig, spkConfigList))
             {
                 for (int i = 0; i < spkConfigList.Count; i++)
@@ -1299,50 +1299,50 @@ namespace Meltazo
                     imgSpeakerFrontRight.Visibility = Visibility.Visible;
                 }
 
-                if (ctSpeakers.HasSpeakerConfig(Convert.ToUInt32(item.Tag), (UInt32)VellaZa.VellaZa.etMeltazoSpeakerConfig.eSpeakerConfigFL))
+                if (ctSpeakers.HasSpeakerConfig(Convert.ToUInt32(item.Tag), (UInt32)VellaZa.etMeltazoSpeakerConfig.eSpeakerConfigFL))
                 {
                     ctSpeakers.btnSpkFL.Visibility = Visibility.Visible;
 
                     imgSpeakerFrontLeft.Visibility = Visibility.Visible;
                 }
-                if (ctSpeakers.HasSpeakerConfig(Convert.ToUInt32(item.Tag), (UInt32)VellaZa.VellaZa.etMeltazoSpeakerConfig.eSpeakerConfigFR))
+                if (ctSpeakers.HasSpeakerConfig(Convert.ToUInt32(item.Tag), (UInt32)VellaZa.etMeltazoSpeakerConfig.eSpeakerConfigFR))
                 {
                     ctSpeakers.btnSpkFR.Visibility = Visibility.Visible;
 
                     imgSpeakerFrontRight.Visibility = Visibility.Visible;
                 }
-                if (ctSpeakers.HasSpeakerConfig(Convert.ToUInt32(item.Tag), (UInt32)VellaZa.VellaZa.etMeltazoSpeakerConfig.eSpeakerConfigC))
+                if (ctSpeakers.HasSpeakerConfig(Convert.ToUInt32(item.Tag), (UInt32)VellaZa.etMeltazoSpeakerConfig.eSpeakerConfigC))
                 {
                     ctSpeakers.btnSpkCtr.Visibility = Visibility.Visible;
 
                     imgSpeakerFrontCenter.Visibility = Visibility.Visible;
                 }
-                if (ctSpeakers.HasSpeakerConfig(Convert.ToUInt32(item.Tag), (UInt32)VellaZa.VellaZa.etMeltazoSpeakerConfig.eSpeakerConfigSL))
+                if (ctSpeakers.HasSpeakerConfig(Convert.ToUInt32(item.Tag), (UInt32)VellaZa.etMeltazoSpeakerConfig.eSpeakerConfigSL))
                 {
                     ctSpeakers.btnSpkSL.Visibility = Visibility.Visible;
 
                     imgSpeakerMiddleLeft.Visibility = Visibility.Visible;
                 }
-                if (ctSpeakers.HasSpeakerConfig(Convert.ToUInt32(item.Tag), (UInt32)VellaZa.VellaZa.etMeltazoSpeakerConfig.eSpeakerConfigSR))
+                if (ctSpeakers.HasSpeakerConfig(Convert.ToUInt32(item.Tag), (UInt32)VellaZa.etMeltazoSpeakerConfig.eSpeakerConfigSR))
                 {
                     ctSpeakers.btnSpkSR.Visibility = Visibility.Visible;
 
                     imgSpeakerMiddleRight.Visibility = Visibility.Visible;
                 }
-                if (ctSpeakers.HasSpeakerConfig(Convert.ToUInt32(item.Tag), (UInt32)VellaZa.VellaZa.etMeltazoSpeakerConfig.eSpeakerConfigRL))
+                if (ctSpeakers.HasSpeakerConfig(Convert.ToUInt32(item.Tag), (UInt32)VellaZa.etMeltazoSpeakerConfig.eSpeakerConfigRL))
                 {
                     ctSpeakers.btnSpkRL.Visibility = Visibility.Visible;
 
                     imgSpeakerBackLeft.Visibility = Visibility.Visible;
                 }
 
-                if (ctSpeakers.HasSpeakerConfig(Convert.ToUInt32(item.Tag), (UInt32)VellaZa.VellaZa.etMeltazoSpeakerConfig.eSpeakerConfigRR))
+                if (ctSpeakers.HasSpeakerConfig(Convert.ToUInt32(item.Tag), (UInt32)VellaZa.etMeltazoSpeakerConfig.eSpeakerConfigRR))
                 {
                     ctSpeakers.btnSpkRR.Visibility = Visibility.Visible;
 
                     imgSpeakerBackRight.Visibility = Visibility.Visible;
                 }
-                if (ctSpeakers.HasSpeakerConfig(Convert.ToUInt32(item.Tag), (UInt32)VellaZa.VellaZa.etMeltazoSpeakerConfig.eSpeakerConfigSub))
+                if (ctSpeakers.HasSpeakerConfig(Convert.ToUInt32(item.Tag), (UInt32)VellaZa.etMeltazoSpeakerConfig.eSpeakerConfigSub))
                 {
                     ctSpeakers.btnSpkSub.Visibility = Visibility.Visible;
 

@@ -41,6 +41,8 @@ namespace VellaZa
         eFeature_Effects_VIP_VoiceFX = 30,
         eFeature_Effects_VIP_MicEQ = 31,
         eFeature_Effects_VIP_Silencer = 32,
+        eFeature_Effects_ScoutMode = 33,
+        eFeature_System_Battery = 34,
     }
     /// <summary>
     /// One bit per kind of event, so a callback may carry several at once.
@@ -153,12 +155,38 @@ namespace VellaZa
     {
         public stPresetInfo presetInfo;
     }
+    /// <summary>
+    /// The type of a single command's value: _etParamType + 1, so that 0 stays unknown.
+    /// </summary>
     public enum etMiscellaneousSingleCommandParamType : uint
     {
         ParamType_Unknown = 0,
+        ParamType_Float = 1,
+        ParamType_Bool = 2,
+        ParamType_Dword = 3,
     }
+    /// <summary>
+    /// The parameter a single command sets: its feature in the high 16 bits, its parameter ID in
+    /// the low 16 bits.
+    /// </summary>
     public enum etMiscellaneousSingleCommandSourceID : uint
     {
-        SourceID_Unknown = 0,
+        SourceID_Unknown = 0xFFFFFFFF,
+    }
+    /// <summary>
+    /// Speaker bits of a speaker configuration (bits 0-11, the Windows speaker positions). Bits
+    /// 12-23 repeat them for the speakers that are really there when the layout is rendered
+    /// virtually (0x3003 is plain stereo); 0x80000000 and 0x40000000 tag headphone outputs.
+    /// </summary>
+    public enum etMeltazoSpeakerConfig : uint
+    {
+        eSpeakerConfigFL = 0x1,
+        eSpeakerConfigFR = 0x2,
+        eSpeakerConfigC = 0x4,
+        eSpeakerConfigSub = 0x8,
+        eSpeakerConfigRL = 0x10,
+        eSpeakerConfigRR = 0x20,
+        eSpeakerConfigSL = 0x200,
+        eSpeakerConfigSR = 0x400,
     }
 }
