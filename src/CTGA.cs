@@ -195,8 +195,8 @@ namespace Meltazo
                 if (platforminfoProvider == null)
                 {
                     // ViewPortResolution needs a WPF Application with a MainWindow. A missing
-                    // window, or a Width left as NaN, which makes Convert.ToInt32 throw, ends in
-                    // the catch below with tracking off.
+                    // window ends in the catch below with tracking off. The main window sizes to
+                    // its content, so its Width stays NaN: the actual size is read.
                     platforminfoProvider = new PlatformInfoProvider()
                     {
                         AnonymousClientId = GetUniqueTrackerUserID(),
@@ -204,7 +204,7 @@ namespace Meltazo
                         ScreenResolution = new Dimensions(m_ScreenRect.Width, m_ScreenRect.Height),
                         UserAgent = GetUserAgentString(),
                         UserLanguage = m_AppLanguage,
-                        ViewPortResolution = new Dimensions(Convert.ToInt32(Application.Current.MainWindow.Width), Convert.ToInt32(Application.Current.MainWindow.Height))
+                        ViewPortResolution = new Dimensions(Convert.ToInt32(Application.Current.MainWindow.ActualWidth), Convert.ToInt32(Application.Current.MainWindow.ActualHeight))
                     };
 
                     // EventHandler Schedule for Future
