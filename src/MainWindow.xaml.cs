@@ -104,9 +104,9 @@ namespace Meltazo
         private Page[] MeltazoPageList;         // List all pages instance
         private System.Drawing.Rectangle ScreenRect;
         private ResourceDictionary CurrentSkin = null;
-        private MeltazoProfile ProfileMgr = null;
-        private MeltazoHWProfile SpkHWProfileMgr = null;
-        private MeltazoHWProfile MicHWProfileMgr = null;
+        private MeltazoAppSavedProfile ProfileMgr = null;
+        private MeltazoFWSavedProfile SpkHWProfileMgr = null;
+        private MeltazoFWSavedProfile MicHWProfileMgr = null;
         private MeltazoAppSavedProfile AppSavedProfileMgr = null;
         private MeltazoFWSavedProfile FWSavedProfileMgr = null;
         private MeltazoFeaturesList MeltazoFtList = null;
@@ -443,15 +443,15 @@ namespace Meltazo
             }
             else
             {
-                SpkHWProfileMgr = new MeltazoHWProfile();
-                SpkHWProfileMgr.MeltazoHWProfileStatusChanged += new MeltazoHWProfileStatusChangedEventHandler(OnMeltazoHWProfileStatusChanged);
-                MicHWProfileMgr = new MeltazoHWProfile();
-                MicHWProfileMgr.MeltazoHWProfileStatusChanged += new MeltazoHWProfileStatusChangedEventHandler(OnMeltazoHWProfileStatusChanged);
+                SpkHWProfileMgr = new MeltazoFWSavedProfile();
+                SpkHWProfileMgr.MeltazoFWSavedProfileStatusChanged += new MeltazoFWSavedProfileStatusChangedEventHandler(OnMeltazoHWProfileStatusChanged);
+                MicHWProfileMgr = new MeltazoFWSavedProfile();
+                MicHWProfileMgr.MeltazoFWSavedProfileStatusChanged += new MeltazoFWSavedProfileStatusChangedEventHandler(OnMeltazoHWProfileStatusChanged);
             }
             if (ProductInfo.IsUIGeneration2())
             {
-                ProfileMgr = new MeltazoProfile(MeltazoCtrl, CTAudLib, EncoderMgr);
-                ProfileMgr.MeltazoProfileStatusChanged += new MeltazoProfileStatusChangedEventHandler<MeltazoProfileStatusID>(OnMeltazoProfileStatusChanged);
+                ProfileMgr = new MeltazoAppSavedProfile(MeltazoCtrl, CTAudLib, EncoderMgr);
+                ProfileMgr.MeltazoAppSavedProfileStatusChanged += new MeltazoAppSavedProfileStatusChangedEventHandler<MeltazoAppSavedProfileStatusID>(OnMeltazoProfileStatusChanged);
                 InitializeMeltazoMainButtonList();
                 MeltazoSpkFtList = (App.Current.Resources["MalPlaybackFeatureList"] as System.Windows.Data.ObjectDataProvider).Data as MeltazoFeaturesList;
                 MeltazoSpkFtList.FeaturesListType = MeltazoFeaturesListType.PlaybackFeaturesList;
@@ -476,8 +476,8 @@ namespace Meltazo
                 }
                 else if (ProductInfo.SupportAppProfile())
                 {
-                    ProfileMgr = new MeltazoProfile(MeltazoCtrl, CTAudLib, EncoderMgr);
-                    ProfileMgr.MeltazoProfileStatusChanged += new MeltazoProfileStatusChangedEventHandler<MeltazoProfileStatusID>(OnMeltazoProfileStatusChanged);
+                    ProfileMgr = new MeltazoAppSavedProfile(MeltazoCtrl, CTAudLib, EncoderMgr);
+                    ProfileMgr.MeltazoAppSavedProfileStatusChanged += new MeltazoAppSavedProfileStatusChangedEventHandler<MeltazoAppSavedProfileStatusID>(OnMeltazoProfileStatusChanged);
                 }
                 else
                 {
@@ -1337,8 +1337,8 @@ namespace Meltazo
             if (ProductInfo.GetMeltazoProductID() == MeltazoProductID.HunterUSB)
             {
                 //Add profile description on the profile page title
-                UpdateCurrentProfileName(MeltazoProfileStatusID.ProfileChanged);
-                ProfileMgr.MeltazoProfileStatusChanged += UpdateCurrentProfileName;
+                UpdateCurrentProfileName(MeltazoAppSavedProfileStatusID.ProfileChanged);
+                ProfileMgr.MeltazoAppSavedProfileStatusChanged += UpdateCurrentProfileName;
             }
             else if (ProductInfo.GetMeltazoProductID() == MeltazoProductID.BlasterX)
             {
@@ -1375,7 +1375,7 @@ namespace Meltazo
         /// <summary>
         /// Update Current Profile Name
         /// </summary>
-        private void UpdateCurrentProfileName(MeltazoProfileStatusID AID)
+        private void UpdateCurrentProfileName(MeltazoAppSavedProfileStatusID AID)
         {
             if (ProfileMgr == null)
                 return;
@@ -1383,8 +1383,8 @@ namespace Meltazo
             switch (AID)
             {
                 // If Avatar icon is changed, Profile name and description is also changed.
-                case MeltazoProfileStatusID.ProfileChanged:
-                case MeltazoProfileStatusID.ProfileListChanged:
+                case MeltazoAppSavedProfileStatusID.ProfileChanged:
+                case MeltazoAppSavedProfileStatusID.ProfileListChanged:
                     txtCurrentProfileName.Text = ": " + ProfileMgr.GetProfileDisplayName();
                     break;
             }
@@ -1631,9 +1631,9 @@ namespace Meltazo
                 case MeltazoFeaturesID.HWSpkProfile:
                     // A hardware profile button appears only when there is more than one profile
                     // to choose between.
-                    return MeltazoUtil.HasFeaturesPage(AID) && (SpkHWProfileMgr != null) && (SpkHWProfileMgr.HWProfileCount > 1);
+                    return MeltazoUtil.HasFeaturesPage(AID) && (SpkHWProfileMgr != null) && (SpkHWProfileMgr.FWSavedProfileCount > 1);
                 case MeltazoFeaturesID.HWMicProfile:
-                    return MeltazoUtil.HasFeaturesPage(AID) && (MicHWProfileMgr != null) && (MicHWProfileMgr.HWProfileCount > 1);
+                    return MeltazoUtil.HasFeaturesPage(AID) && (MicHWProfileMgr != null) && (MicHWProfileMgr.FWSavedProfileCount > 1);
                 default:
                     return MeltazoUtil.HasFeaturesPage(AID);
             }            
@@ -2101,7 +2101,7 @@ namespace Meltazo
         /// <summary>
         /// Handles the profile list change event
         /// </summary>
-        private void OnMeltazoProfileStatusChanged(MeltazoProfileStatusID AID)
+        private void OnMeltazoProfileStatusChanged(MeltazoAppSavedProfileStatusID AID)
         {
            
         }
@@ -2147,11 +2147,15 @@ namespace Meltazo
         /// <summary>
         /// Handles the Meltazo Hardware profile status changed
         /// </summary>
-        private void OnMeltazoHWProfileStatusChanged(object Sender, MeltazoHWProfileStatusID AID, bool AUpdateProfileDetailNow)
+        private void OnMeltazoHWProfileStatusChanged(object Sender, MeltazoFWSavedProfileStatusID AID, bool AUpdateProfileDetailNow)
         {
             // Hardware profile events are handled only when both managers exist.
             if ((SpkHWProfileMgr == null) || (MicHWProfileMgr == null))
                 return;
+            // The manager keeps the current profile name until it is reset, so a new selection
+            // or profile info is named afresh.
+            if ((AID == MeltazoFWSavedProfileStatusID.ProfileSelectedChanged) || (AID == MeltazoFWSavedProfileStatusID.ProfileInfoChanged))
+                (Sender as MeltazoFWSavedProfile).ResetCurrentFWSavedProfileProfileName(false);
             if (ProductInfo.IsUIGeneration2())
             {
                 CTProfileButton profileBtn;
@@ -2168,15 +2172,15 @@ namespace Meltazo
                 
                 switch (AID)
                 {
-                    case MeltazoHWProfileStatusID.ProfileNameChanged:
-                        profileBtn.ProfileSubTitle = (Sender as MeltazoHWProfile).CurrentHWProfileName;
+                    case MeltazoFWSavedProfileStatusID.ProfileNameChanged:
+                        profileBtn.ProfileSubTitle = (Sender as MeltazoFWSavedProfile).GetCurrentFWSavedProfileProfileName();
                         break;
-                    case MeltazoHWProfileStatusID.ProfileAvatarChanged:
-                        profileBtn.ProfileAvatar = (Sender as MeltazoHWProfile).CurrentHWProfileAvatar;
+                    case MeltazoFWSavedProfileStatusID.ProfileAvatarChanged:
+                        profileBtn.ProfileAvatar = (Sender as MeltazoFWSavedProfile).CurrentFWSavedProfileAvatar;
                         break;
-                    case MeltazoHWProfileStatusID.ProfileSelectedChanged:
-                        profileBtn.ProfileSubTitle = (Sender as MeltazoHWProfile).CurrentHWProfileName;
-                        profileBtn.ProfileAvatar = (Sender as MeltazoHWProfile).CurrentHWProfileAvatar;
+                    case MeltazoFWSavedProfileStatusID.ProfileSelectedChanged:
+                        profileBtn.ProfileSubTitle = (Sender as MeltazoFWSavedProfile).GetCurrentFWSavedProfileProfileName();
+                        profileBtn.ProfileAvatar = (Sender as MeltazoFWSavedProfile).CurrentFWSavedProfileAvatar;
                         break;
                 }
             }
@@ -2184,27 +2188,27 @@ namespace Meltazo
             {
                 if (ProductInfo.ShowActiveModeLabel())
                 {
-                    MeltazoHWProfile MyHWProfileMgr = null;
+                    MeltazoFWSavedProfile MyHWProfileMgr = null;
 
                     if (ProductInfo.IsRecordingCentric())
                     {
                         if (Sender == MicHWProfileMgr)
                         {
-                            MyHWProfileMgr = (Sender as MeltazoHWProfile);
+                            MyHWProfileMgr = (Sender as MeltazoFWSavedProfile);
                         }
                     }
                     else
                     {
                         if (Sender == SpkHWProfileMgr)
                         {
-                            MyHWProfileMgr = (Sender as MeltazoHWProfile);
+                            MyHWProfileMgr = (Sender as MeltazoFWSavedProfile);
                         }
                     }
 
                     if (MyHWProfileMgr != null)
                     {
                         // An empty profile name clears the label.
-                        string profileName = MyHWProfileMgr.CurrentHWProfileName.ToUpper();
+                        string profileName = MyHWProfileMgr.GetCurrentFWSavedProfileProfileName().ToUpper();
 
                         if (profileName != "")
                             lblActiveMode.Content = GetResourceString("resStrActiveModeTitle").ToUpper() + " " + profileName;
@@ -2743,9 +2747,9 @@ namespace Meltazo
                                 if (AppSavedProfileMgr != null)
                                     AppSavedProfileMgr.CheckModified(AID);
                                 if (SpkHWProfileMgr != null)
-                                    SpkHWProfileMgr.UpdateHWProfile(AID, AParam, AEndpointID, !btnSpkSettings.CurrentSelected);
+                                    SpkHWProfileMgr.UpdateFWSavedProfile(AID, AParam, AEndpointID, !btnSpkSettings.CurrentSelected);
                                 if (MicHWProfileMgr != null)
-                                    MicHWProfileMgr.UpdateHWProfile(AID, AParam, AEndpointID, !btnMicSettings.CurrentSelected);
+                                    MicHWProfileMgr.UpdateFWSavedProfile(AID, AParam, AEndpointID, !btnMicSettings.CurrentSelected);
                             }
                             break;
                         default:

@@ -1,3 +1,4 @@
+using VellaZa;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -2796,6 +2797,14 @@ namespace Meltazo
         public string GetCurrentHardwareID()
         {
             return CurrentHardwareID;
+        }
+
+        /// <summary>
+        /// The settings of the current profile, keyed by control ID.
+        /// </summary>
+        public Hashtable GetCurrentProfileInfoList()
+        {
+            return MalXMLList;
         }
 
         /// <summary>

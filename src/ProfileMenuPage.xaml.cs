@@ -20,8 +20,8 @@ namespace Meltazo
         private bool bFirstLaunch = true;
         private int lastSelected = -1;
         private int selectedProfileIndex = -1;
-        private List<MaloclomProfileInfo> CurrentProfileList = null;
-        private MeltazoProfile MalProfileMgr;
+        private List<MeltazoAppSavedProfileInfo> CurrentProfileList = null;
+        private MeltazoAppSavedProfile MalProfileMgr;
         private MeltazoControl MalCtrl;
         private CTAudioLibrary AudioLibrary;
         private ListBox lbProfiles = null;
@@ -37,12 +37,12 @@ namespace Meltazo
         private List<VellaZa._stEnumSpeakerEnhancementPreset> mSpkEnhancementList = new List<VellaZa._stEnumSpeakerEnhancementPreset>();
         private int cboxSelectionInInteger;
 
-        public ProfileMenuPage(MeltazoProfile AProfileMgr, CTAudioLibrary AudioLib, MeltazoControl ACtrl)
+        public ProfileMenuPage(MeltazoAppSavedProfile AProfileMgr, CTAudioLibrary AudioLib, MeltazoControl ACtrl)
         {
             InitializeComponent();
 
             MalProfileMgr = AProfileMgr;
-            MalProfileMgr.MeltazoProfileStatusChanged += new MeltazoProfileStatusChangedEventHandler<MeltazoProfileStatusID>(OnMeltazoProfileStatusChanged);
+            MalProfileMgr.MeltazoAppSavedProfileStatusChanged += new MeltazoAppSavedProfileStatusChangedEventHandler<MeltazoAppSavedProfileStatusID>(OnMeltazoProfileStatusChanged);
 
             AudioLibrary = AudioLib;
 
@@ -99,7 +99,7 @@ namespace Meltazo
             }
         }
 
-        private void OnMeltazoProfileStatusChanged(MeltazoProfileStatusID AID)
+        private void OnMeltazoProfileStatusChanged(MeltazoAppSavedProfileStatusID AID)
         {
             // Events raised by the profile manager change the controls from code. bUpdateUI tells
             // the selection, radio and slider handlers not to write those changes back, which
@@ -107,7 +107,7 @@ namespace Meltazo
             bUpdateUI = true;
             switch (AID)
             {
-                case MeltazoProfileStatusID.ProfileChanged:
+                case MeltazoAppSavedProfileStatusID.ProfileChanged:
                     if (ProductInfo.GetMeltazoProductID() == MeltazoProductID.HunterAnalog)
                     {
                         // The manager's profile index is 1-based and 0 means no stored profile is
@@ -159,7 +159,7 @@ namespace Meltazo
                     }
                     break;
 
-                case MeltazoProfileStatusID.ProfileListChanged:
+                case MeltazoAppSavedProfileStatusID.ProfileListChanged:
                     if (ProductInfo.GetMeltazoProductID() == MeltazoProductID.HunterAnalog)
                         InitializeProfileListHA();
                     else
@@ -224,7 +224,7 @@ namespace Meltazo
             lbProfiles.Items.Clear();
             btnProfileDelete.IsEnabled = false;
 
-            List<MaloclomProfileInfo> ProfileList = MalProfileMgr.GetProfileList();
+            List<MeltazoAppSavedProfileInfo> ProfileList = MalProfileMgr.GetProfileList();
 
             for (int i = 0; i < ProfileList.Count; i++)
             {
@@ -243,7 +243,7 @@ namespace Meltazo
                 }
 
                 // Standard profiles count as factory presets, which makes them non-deletable.
-                if (ProfileList[i].ProfileType == MaloclomProfileType.ProfileTypeStandard)
+                if (ProfileList[i].ProfileType == MeltazoAppSavedProfileType.ProfileTypeStandard)
                 {
                     pInfo.IsFactoryPreset = true;
                 }
@@ -323,7 +323,7 @@ namespace Meltazo
 
             if (MeltazoUtil.GetPresetSaveName(Apoint.X, Apoint.Y, 0, MeltazoUtil.InvalidNameChars, ref ANewName))
             {
-                MalProfileMgr.SaveAsProfile(ANewName);
+                MalProfileMgr.SaveAsProfile(0, ANewName);
             }
         }
 
@@ -465,7 +465,7 @@ namespace Meltazo
                 // Factory presets (ProfileTypeStandard) can never be deleted, so Delete is enabled
                 // only for user profiles.
                 btnProfileDelete.IsEnabled = !(lbProfiles.SelectedItem as ProfileInfo).IsFactoryPreset;
-                List<MaloclomProfileInfo> ProfileList = MalProfileMgr.GetProfileList();
+                List<MeltazoAppSavedProfileInfo> ProfileList = MalProfileMgr.GetProfileList();
 
                 // The selected entry shows the "_over" variant of its avatar when one exists on
                 // disk. For example, "knight.png" becomes "knight_over.png". Replace changes every

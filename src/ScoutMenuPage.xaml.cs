@@ -17,14 +17,14 @@ namespace Meltazo
 		private bool bFirstLaunch = true;
 		private MeltazoControl MalCtrl;
 
-        private MeltazoProfile MalProfileMgr = null;
+        private MeltazoAppSavedProfile MalProfileMgr = null;
 
 		#region Initialization
         /// <summary>
         /// Subscribes to the static HotKeyMgr event for the page's lifetime; nothing shown
         /// unsubscribes, so the handler keeps this page reachable.
         /// </summary>
-        public ScoutMenuPage( MeltazoControl ACtrl, MeltazoProfile AProfileMgr )
+        public ScoutMenuPage( MeltazoControl ACtrl, MeltazoAppSavedProfile AProfileMgr )
 		{
 			InitializeComponent();
 			this.MalCtrl = ACtrl;
@@ -199,7 +199,7 @@ namespace Meltazo
 
             List<HotKeyInfo> HKList = new List<HotKeyInfo>();
             int[] ConflictIDList = null;
-            List<MaloclomProfileInfo> profileList = null;
+            List<MeltazoAppSavedProfileInfo> profileList = null;
 
             if (MalProfileMgr != null)
             {
