@@ -504,8 +504,8 @@ namespace Meltazo
         }
 
         /// <summary>
-        /// White noise on one speaker channel (a CTSpeakers._eChLayout value) of the playback
-        /// device, until StopSpeakerWaveTest.
+        /// White noise on one speaker channel of the playback device (0 front left ... 7 side
+        /// right), until StopSpeakerWaveTest.
         /// </summary>
         public bool StartSpeakerWaveTest(uint AChannel)
         {
