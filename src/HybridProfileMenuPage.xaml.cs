@@ -1,3 +1,4 @@
+using VellaZa;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,3 +1,4 @@
+using VellaZa;
 using System;
 using System.IO;
 using System.Collections;
