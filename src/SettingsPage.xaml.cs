@@ -382,7 +382,6 @@ namespace Meltazo
             // dispatcher.
             ctSpeakers.CurrentSpkIndex = 0;
             updateImage();
-            StopMusicThread.Abort();
         }
         private delegate void changeImageDelegate();
         public void updateImage()
@@ -1807,7 +1806,6 @@ namespace Meltazo
                 Thread.Sleep(100);
             }
             TestRoundUpdateImage(0);
-            TestRoundSpeakerThread.Abort();
         }
         private delegate void TestRoundUpdateImageDelegate(uint SpeakerIndex);
         private void TestRoundUpdateImage(uint SpeakerIndex)
@@ -2048,7 +2046,8 @@ namespace Meltazo
                 try
                 {
                     if (_bitmap == null)
-                    { _bitmap = new System.Drawing.Bitmap(AppDomain.CurrentDomain.BaseDirectory + "//HeadphonesImages//" + Convert.ToString(arrayHeadphonesImage[cboxSelectionInInteger])); }
+                    { _bitmap = new System.Drawing.Bitmap(AppDomain.CurrentDomain.BaseDirectory + "//HeadphonesImages//" + Convert.ToString(arrayHeadphonesImage[cboxSelectionInInteger]));
+                      System.Drawing.ImageAnimator.Animate(_bitmap, OnFrameChanged); }
 
                     // GetHbitmap creates a GDI handle. The finally block deletes it after
                     // CreateBitmapSourceFromHBitmap, even when an exception is thrown.
