@@ -41,9 +41,14 @@ namespace Meltazo
         private const double SpeedOfSound = 343.0;
         private const string RegKeyLongestDistance = "LongestDistance";
 
-        // Every table below is indexed by the CTSpeakers._eChLayout channel (FL, FR, FC, SW, RL,
-        // RR, SL, SR). The subwoofer has no distance value under the registry, so no delay is set
-        // for it.
+        // Every table below is in CTSpeakers._eChLayout order (FL, FR, FC, SW, RL, RR, SL, SR).
+        // The subwoofer has no distance value under the registry, so no delay is set for it.
+        private static CTSpeakers._eChLayout[] Channels =
+        {
+            CTSpeakers._eChLayout.kSpeakerPos_FL, CTSpeakers._eChLayout.kSpeakerPos_FR, CTSpeakers._eChLayout.kSpeakerPos_FC,
+            CTSpeakers._eChLayout.kSpeakerPos_SW, CTSpeakers._eChLayout.kSpeakerPos_RL, CTSpeakers._eChLayout.kSpeakerPos_RR,
+            CTSpeakers._eChLayout.kSpeakerPos_SL, CTSpeakers._eChLayout.kSpeakerPos_SR
+        };
         private static MeltazoControlID[] LevelIDs =
         {
             MeltazoControlID.SpkCalibratorFrontLeftLevel, MeltazoControlID.SpkCalibratorFrontRightLevel,
@@ -69,7 +74,9 @@ namespace Meltazo
 
         private MeltazoControl MalCtrl;
         private CTSpeakers ctSpeakers;
+        private MainWindow mainWin;
         private Grid[] SpeakerRows;
+        private Button[] TestButtons;
         private CTSlider[] LevelSliders;
         private CTSlider[] DistanceSliders;
 
@@ -82,7 +89,9 @@ namespace Meltazo
 
             MalCtrl = malCtrl;
             ctSpeakers = ctSpeakersTemp;
+            mainWin = mainWinTemp;
             SpeakerRows = new Grid[] { gridSpkFL, gridSpkFR, gridSpkCtr, gridSpkSub, gridSpkRL, gridSpkRR, gridSpkSL, gridSpkSR };
+            TestButtons = new Button[] { btnTestFL, btnTestFR, btnTestCtr, btnTestSub, btnTestRL, btnTestRR, btnTestSL, btnTestSR };
             LevelSliders = new CTSlider[] { sldrLevelFL, sldrLevelFR, sldrLevelCtr, sldrLevelSub, sldrLevelRL, sldrLevelRR, sldrLevelSL, sldrLevelSR };
             DistanceSliders = new CTSlider[] { sldrDistanceFL, sldrDistanceFR, sldrDistanceCtr, null, sldrDistanceRL, sldrDistanceRR, sldrDistanceSL, sldrDistanceSR };
 
@@ -254,16 +263,20 @@ namespace Meltazo
             SetDelays();
         }
 
+        /// <summary>
+        /// The playback effects stay off from the first test until the test is stopped, so that
+        /// the levels are matched on the plain sound.
+        /// </summary>
         private void btnTest_Click(object sender, RoutedEventArgs e)
         {
-            StopTest();
-            ctSpeakers.TestOneSpeaker(Convert.ToUInt32((sender as Button).Tag));
+            ctSpeakers.TurnOffAllPlaybackEffect(MalCtrl, mainWin, false);
+            ctSpeakers.TestOneSpeaker((uint)Channels[Array.IndexOf(TestButtons, sender)]);
         }
 
         public void StopTest()
         {
-            if (ctSpeakers.SpeakerTesting())
-                ctSpeakers.StopSpeakersTest();
+            ctSpeakers.StopSpeakersTest();
+            ctSpeakers.TurnOnAllPlaybackEffect(MalCtrl, mainWin);
         }
     }
 }
