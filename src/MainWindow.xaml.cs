@@ -424,6 +424,7 @@ namespace Meltazo
             gridSpeakerHPToggle.Visibility = Visibility.Collapsed;
             MeltazoCtrl = new MeltazoControl();
             MeltazoCtrl.MeltazoCallback += new MeltazoCallbackHandler(OnMeltazoCallback);
+            MeltazoCtrl.FinalEventTracked += new MeltazoTrackEventHandler(OnMeltazoFinalEventTracked);
             MeltazoUtil.SetMeltazoControl(MeltazoCtrl);
             
             AudLibMasterVolumeCallback = new AudioLibMasterVolumeCallbackHandle(OnAudLibMasterVolumeCallback);
@@ -946,6 +947,7 @@ namespace Meltazo
                     }
                     else
                         AppExit();
+                    return false;
                 }
 
             }
@@ -3235,6 +3237,39 @@ namespace Meltazo
             if (!popupModes.IsOpen)
             {
                 popupModes.IsOpen = true;
+            }
+        }
+
+        /// <summary>
+        /// Sends the state of each playback effect that MeltazoControl.TrackFinalEvents reports on
+        /// closing.
+        /// </summary>
+        private void OnMeltazoFinalEventTracked(MeltazoControlID AID, bool AEnabled)
+        {
+            string strAction;
+            switch (AID)
+            {
+                case MeltazoControlID.THXSurroundEnable:
+                    strAction = CTGA.strGAActSurround;
+                    break;
+                case MeltazoControlID.THXDlgPlusEnable:
+                    strAction = CTGA.strGAActDialogPlus;
+                    break;
+                case MeltazoControlID.THXSmrtVolEnable:
+                    strAction = CTGA.strGAActSmartVolume;
+                    break;
+                case MeltazoControlID.EqualizerEnable:
+                    strAction = CTGA.strGAActEqualizer;
+                    break;
+                default:
+                    return;
+            }
+            try
+            {
+                CTGA.SendEvent(CTGA.strGACatStateSelection, strAction, AEnabled ? CTGA.strGALbEnabled : CTGA.strGALbDisabled, 0L);
+            }
+            catch
+            {
             }
         }
 
