@@ -160,7 +160,9 @@ namespace Meltazo
                     }
                     break;
 
+                // A deletion is reported on its own and rebuilds the list as well.
                 case MeltazoAppSavedProfileStatusID.ProfileListChanged:
+                case MeltazoAppSavedProfileStatusID.ProfileItemDeleted:
                     if (ProductInfo.GetMeltazoProductID() == MeltazoProductID.HunterAnalog)
                         InitializeProfileListHA();
                     else
@@ -324,7 +326,8 @@ namespace Meltazo
 
             if (MeltazoUtil.GetPresetSaveName(Apoint.X, Apoint.Y, 0, MeltazoUtil.InvalidNameChars, ref ANewName))
             {
-                MalProfileMgr.SaveAsProfile(0, ANewName);
+                // This page stores no firmware slot: -1 names none.
+                MalProfileMgr.SaveAsProfile(-1, ANewName);
             }
         }
 
