@@ -1225,6 +1225,8 @@ namespace Meltazo
 
             // Initialize the encoder manager
             EncoderMgr.InitializeEncoder(CTAudLib.AdapterName, CTAudLib.HardwareID);
+            // Registers the hot keys of the endpoints just bound.
+            HotKeyMgr.InitializeHotKey(this, MeltazoCtrl);
 
 
             //start xaudio monitor ao when game mode's effect is using
