@@ -703,6 +703,13 @@ namespace Meltazo
 
             if (ProductInfo.IsUseMB5UIBase())
             {
+                // The MB5 layout has its own tabs, page frame and title buttons; the first layout
+                // keeps only its logo and battery.
+                gridSide.Visibility = Visibility.Collapsed;
+                gridMain.Visibility = Visibility.Collapsed;
+                cmboxOptions.Visibility = Visibility.Collapsed;
+                btnMinimize.Visibility = Visibility.Collapsed;
+                btnClose.Visibility = Visibility.Collapsed;
                
                 if((ProductInfo.GetMeltazoProductID() == MeltazoProductID.HunterUSB) || (ProductInfo.GetMeltazoProductID() == MeltazoProductID.BlasterX))
                 {
@@ -748,6 +755,7 @@ namespace Meltazo
             }
             else
             {
+                gridMB5.Visibility = Visibility.Collapsed;
                 if (ProductInfo.IsUIGeneration2())
                 {
                     btnMixer.Visibility = Visibility.Collapsed;
