@@ -15,10 +15,11 @@ namespace Meltazo
     public static class Util
     {
         /// <summary>
-        /// The application's registry key is this root followed by App.AppID, under HKCU for the
-        /// user's settings and under HKLM for what the installer wrote.
+        /// The application's registry key is this root followed by App.AppID (the same company
+        /// folder as the profile folders under LocalApplicationData), under HKCU for the user's
+        /// settings and under HKLM for what the installer wrote.
         /// </summary>
-        public const string RegAppKeyRoot = @"Software\Creative Tech\";
+        public const string RegAppKeyRoot = @"Software\Creative\";
 
         public static void PrintDebug(string AMessage)
         {
