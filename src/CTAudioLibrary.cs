@@ -183,9 +183,11 @@ namespace Meltazo
                     MeltazoLegacy.CTAUDENDPOINTDATAFLOW.CTAUDENDPOINTDATAFLOW_Render, MeltazoLegacy.CTAUDENDPOINTROLE.CTAUDENDPOINTROLE_Console);
             }
 
+            // The handler joins the managed event even without an endpoint, so that the native
+            // registration UpdateWindowsPlaybackEndptID makes later reaches it.
+            WindowsPlaybackVolumeCallback += ACallbackHandle;
             if (WindowsPlaybackEndptID != "")
             {
-                WindowsPlaybackVolumeCallback += ACallbackHandle;
 
                 // There is only one native registration per endpoint. Later subscribers just join
                 // the managed event and get true.

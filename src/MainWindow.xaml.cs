@@ -388,8 +388,11 @@ namespace Meltazo
                 {
                     StopCurrentPageActivities(); //stop all the activities before close
                     CTSingleMediaPlayerMgr.StopAllCTMediaPlayers();
-                    ctSpeakers.CurrentSpkIndex = 0;
-                    ctSpeakers.StopSpeakersTest(); // kill speaker test threads
+                    if (ctSpeakers != null)
+                    {
+                        ctSpeakers.CurrentSpkIndex = 0;
+                        ctSpeakers.StopSpeakersTest(); // kill speaker test threads
+                    }
                     if (CurrentPageIndex == MB5MenuTabIndex.Settings)
                     {
                         if (CurrentTabPage != null)
@@ -1190,7 +1193,8 @@ namespace Meltazo
             string LastRecordingEndpointID = CTAudLib.RecordingEndpointID;
             // Recording is handled after playback. It returns Success when unchanged and not
             // forced.
-            MalCtrlInitResult nRecordingResult = SetRecordingEndpointID(ARecordMeltazoCLSID, ARecordingEndpointID, AForceInitDevice);
+            // A playback change reset every endpoint, the recording one too, so it is bound again.
+            MalCtrlInitResult nRecordingResult = SetRecordingEndpointID(ARecordMeltazoCLSID, ARecordingEndpointID, AForceInitDevice || isPlaybackEndptChanged);
 
             // For recording-centric modes, only a recording endpoint change counts as a device
             // change.
@@ -2033,7 +2037,7 @@ namespace Meltazo
                     string[] strArgsList = Util.ParseCmdlineStr(sValue);
                     if (strArgsList.Length > 0)
                     {
-                        string strCurExePath = Path.GetFileName(Assembly.GetExecutingAssembly().Location);
+                        string strCurExePath = Path.GetFileName(Environment.ProcessPath);
 
                         //check if it equals to app file name only
                         if (Path.GetFileName(strArgsList[0]).ToLower() == strCurExePath.ToLower())
@@ -3505,8 +3509,17 @@ namespace Meltazo
         private void ShowLanguageSelection()
         {
             int nLanguage = 0;
-            int nRes = CTLoadRsLibrary.CTLaunchResourceLanguageSelector(mainWindowSrc.Handle, null, App.AppTitle, null, 
-                MeltazoUtil.GetResourceString("resStrSelectLanguage"), ref nLanguage);
+            int nRes;
+            try
+            {
+                nRes = CTLoadRsLibrary.CTLaunchResourceLanguageSelector(mainWindowSrc.Handle, null, App.AppTitle, null,
+                    MeltazoUtil.GetResourceString("resStrSelectLanguage"), ref nLanguage);
+            }
+            catch (DllNotFoundException)
+            {
+                Util.PrintDebug("CTLoadRs.dll is not installed");
+                return;
+            }
             if (nRes >= 0)
             {               
                 // A value of 1 means the language was changed, which takes effect only after a

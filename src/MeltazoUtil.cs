@@ -539,18 +539,19 @@ namespace Meltazo
         #region Devices
 
         /// <summary>
-        /// The supported adapter the audio-endpoint library finds, and with AIncludeCurrent the
-        /// device in use as well. False when the library finds none.
+        /// Every supported adapter the audio-endpoint library finds, and with AIncludeCurrent the
+        /// device in use as well. False when the list stays empty.
         /// </summary>
         public static bool GetSupportedDeviceList(List<StDeviceInfo> AList, bool AIncludeCurrent)
         {
-            string strAdapterName, strPlaybackID, strActivePlaybackID, strRecordingID;
-            bool bFound = MalLgcyLib.GetSupportedAdapterInfo(out strAdapterName, out strPlaybackID, out strActivePlaybackID, out strRecordingID);
             if (AIncludeCurrent && !string.IsNullOrEmpty(CurrentDevice.DeviceID))
                 AList.Add(CurrentDevice);
-            if (bFound && (strAdapterName != CurrentDevice.DeviceID || !AIncludeCurrent))
-                AList.Add(new StDeviceInfo() { DeviceID = strAdapterName, DisplayName = strAdapterName });
-            return bFound || (AList.Count > 0);
+            foreach (string strAdapterName in MalLgcyLib.GetSupportedAdapterNames())
+            {
+                if (strAdapterName != CurrentDevice.DeviceID || !AIncludeCurrent)
+                    AList.Add(new StDeviceInfo() { DeviceID = strAdapterName, DisplayName = strAdapterName });
+            }
+            return AList.Count > 0;
         }
 
         public static StDeviceInfo GetCurrentDevice()

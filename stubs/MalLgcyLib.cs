@@ -104,6 +104,19 @@ namespace Meltazo
             return false;
         }
 
+        /// <summary>The adapters that have a supported endpoint, each named once, in the order of the endpoints.</summary>
+        public static System.Collections.Generic.List<string> GetSupportedAdapterNames()
+        {
+            System.Collections.Generic.List<string> AdapterNames = new System.Collections.Generic.List<string>();
+            string PlaybackEndpointID, ActivePlaybackEndpointID, RecordingEndpointID;
+            foreach (Endpoint Ep in Endpoints)
+            {
+                if (!AdapterNames.Contains(Ep.Adapter) && GetAdapterInfo(Ep.Adapter, out PlaybackEndpointID, out ActivePlaybackEndpointID, out RecordingEndpointID))
+                    AdapterNames.Add(Ep.Adapter);
+            }
+            return AdapterNames;
+        }
+
         public static bool GetSupportedEndpointID(out string APlaybackEndpointID, out string AAdapterName)
         {
             APlaybackEndpointID = FirstSupportedEndpointID(null, CTAUDENDPOINTDATAFLOW.CTAUDENDPOINTDATAFLOW_Render);

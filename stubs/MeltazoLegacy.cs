@@ -133,6 +133,9 @@ namespace Meltazo
             public List<CTAUDENDPOINTROLE> DefaultRoles = new List<CTAUDENDPOINTROLE>();
             public float Volume;
             public bool Mute;
+            /// <summary>Volume and mute as the file states them.</summary>
+            public float FileVolume;
+            public bool FileMute;
             /// <summary>Min, max and step in dB of the KS volume node; null when the endpoint has none.</summary>
             public float[] MicBoostRange;
             public float MicBoost;
@@ -220,8 +223,8 @@ namespace Meltazo
                 Ep.Type = Enum.Parse<CTAUDENDPOINTTYPE>("CTAUDENDPOINTTYPE_" + IniValue(Keys, "Type", "Unknown"), true);
                 foreach (string Role in IniValue(Keys, "Default").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
                     Ep.DefaultRoles.Add(Enum.Parse<CTAUDENDPOINTROLE>("CTAUDENDPOINTROLE_" + Role, true));
-                Ep.Volume = float.Parse(IniValue(Keys, "Volume", "1"), CultureInfo.InvariantCulture);
-                Ep.Mute = (IniValue(Keys, "Mute") == "1");
+                Ep.Volume = Ep.FileVolume = float.Parse(IniValue(Keys, "Volume", "1"), CultureInfo.InvariantCulture);
+                Ep.Mute = Ep.FileMute = (IniValue(Keys, "Mute") == "1");
                 if (Keys.ContainsKey("MicBoost"))
                 {
                     Ep.MicBoostRange = Array.ConvertAll(Keys["MicBoost"].Split(','), AValue => float.Parse(AValue, CultureInfo.InvariantCulture));
@@ -291,12 +294,15 @@ namespace Meltazo
 
         /// <summary>
         /// Re-reads the endpoint file and notifies what changed. Volume, mute and KS node values of an
-        /// endpoint that stays are kept. A file that cannot be read is read again on its next change.
+        /// endpoint that stays are kept, but a Volume or Mute that the file changes is set as a change
+        /// made outside the program (the Windows mixer). A file that cannot be read is read again on
+        /// its next change.
         /// </summary>
         static void ReloadEndpoints()
         {
             List<(CTREGISTERNOTIFYPROCMSG Msg, CTREGISTERNOTIFYPROC_DATA Data)> Notifications = new List<(CTREGISTERNOTIFYPROCMSG Msg, CTREGISTERNOTIFYPROC_DATA Data)>();
             List<Callback> Callbacks;
+            List<Endpoint> OutsideChanges = new List<Endpoint>();
             lock (EndpointLock)
             {
                 List<Endpoint> NewEndpoints;
@@ -320,6 +326,8 @@ namespace Meltazo
                     }
                     Ep.Volume = Old.Volume;
                     Ep.Mute = Old.Mute;
+                    if ((Ep.FileVolume != Old.FileVolume) || (Ep.FileMute != Old.FileMute))
+                        OutsideChanges.Add(Ep);
                     Ep.MicBoost = Old.MicBoost;
                     Ep.AGC = Old.AGC;
                     if (Ep.State != Old.State)
@@ -352,6 +360,8 @@ namespace Meltazo
                 foreach (Callback Cb in Callbacks)
                     CallWithData(Notification.Data, AData => ((PFNCTREGISTERNOTIFYPROC)Cb.Proc)(Notification.Msg, (int)AData, Cb.UserData));
             }
+            foreach (Endpoint Ep in OutsideChanges)
+                SetVolumeAndMute(Ep.ID, Ep.FileVolume, Ep.FileMute, Guid.Empty);
         }
 
         /// <summary>The last endpoint ("Playback", "Recording") or adapter ("Adapter") stored for the application, or "".</summary>
