@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using System.Windows;
 
 namespace Meltazo
@@ -18,6 +19,7 @@ namespace Meltazo
         public static MeltazoAppSavedProfile MalProMgrTemp { get; set; }
 
         private const string SetupWizardFilename = "SetupWizard.exe";
+        private const int LOCALE_NAME_MAX_LENGTH = 85;
         private System.Windows.Forms.NotifyIcon TrayIcon = null;
 
         protected override void OnStartup(StartupEventArgs e)
@@ -30,12 +32,19 @@ namespace Meltazo
                 return;
             }
             AppTitle = AppID;
+            LoadLanguage();
 
             bool bStartInTray = false;
             foreach (string strArg in Util.ParseCmdlineStr(Environment.CommandLine))
             {
                 if (strArg == "/r")
                     bStartInTray = true;
+            }
+            // The Run-at-start-up entry stays, so a start it makes ends when the user turned it off.
+            if (bStartInTray && (Meltazo.MainWindow.CheckDoNotRunAtStartupFromRegistry() == "1"))
+            {
+                Shutdown();
+                return;
             }
 
             MainWindow mainWin = new MainWindow();
@@ -68,6 +77,34 @@ namespace Meltazo
             base.OnExit(e);
         }
 
+        /// <summary>
+        /// Makes the language CTLoadRs chooses for the software ID (the one the user picked in the
+        /// language selector, else the best one available) the preferred UI language and the
+        /// language ID; the string table serves every language. Without CTLoadRs.dll the current
+        /// language stays.
+        /// </summary>
+        private static void LoadLanguage()
+        {
+            try
+            {
+                StringBuilder strLangName = new StringBuilder(LOCALE_NAME_MAX_LENGTH);
+                int nRequiredLen = 0;
+                string strSoftwareID = ProductInfo.GetSoftwareID();
+                if (CTLoadRsLibrary.CTGetBestAvailableLanguageToUseForFile(Environment.ProcessPath, null, strSoftwareID, null,
+                        strLangName, strLangName.Capacity, ref nRequiredLen) < 0)
+                    return;
+                CTLoadRsLibrary.CTSetPreferredUILanguages(strLangName.ToString(), strSoftwareID, null,
+                    CTLoadRsLibrary.CTSETPREFERREDUILANGUAGES.CTSETPREFERREDUILANGUAGES_Process);
+                int nLangID = 0;
+                if (CTLoadRsLibrary.CTConvertLocaleNameToLCID(strLangName.ToString(), ref nLangID) >= 0)
+                    AppLangID = nLangID;
+            }
+            catch (DllNotFoundException)
+            {
+                Util.PrintDebug("CTLoadRs.dll is not installed: the current language stays");
+            }
+        }
+
         private void CreateTrayIcon(MainWindow AMainWin)
         {
             TrayIcon = new System.Windows.Forms.NotifyIcon();
@@ -95,7 +132,7 @@ namespace Meltazo
             if (File.Exists(strWizard))
                 Process.Start(new ProcessStartInfo(strWizard, AAtStartup ? "/r" : "") { UseShellExecute = true });
             else
-                MeltazoUtil.ShowMessageBox(MeltazoUtil.GetResourceString("resStrErrFailToConnect"), AppTitle, MessageBoxButton.OK);
+                Util.PrintDebug(SetupWizardFilename + " is not installed");
         }
     }
 }
