@@ -126,7 +126,7 @@ namespace Meltazo
 
         internal class Endpoint
         {
-            public string ID, Name, Adapter, HardwareID, CLSID;
+            public string ID, Name, Adapter, HardwareID, CLSID, DisplayName, Firmware;
             public CTAUDENDPOINTDATAFLOW DataFlow;
             public CTAUDENDPOINTSTATE State;
             public CTAUDENDPOINTTYPE Type;
@@ -215,6 +215,8 @@ namespace Meltazo
                 Ep.Adapter = IniValue(Keys, "Adapter");
                 Ep.HardwareID = IniValue(Keys, "HardwareID");
                 Ep.CLSID = IniValue(Keys, "CLSID");
+                Ep.DisplayName = IniValue(Keys, "DisplayName");
+                Ep.Firmware = IniValue(Keys, "Firmware");
                 Ep.DataFlow = Enum.Parse<CTAUDENDPOINTDATAFLOW>("CTAUDENDPOINTDATAFLOW_" + IniValue(Keys, "DataFlow"), true);
                 Ep.State = Enum.Parse<CTAUDENDPOINTSTATE>("CTAUDENDPOINTSTATE_" + IniValue(Keys, "State", "Active"), true);
                 Ep.Type = Enum.Parse<CTAUDENDPOINTTYPE>("CTAUDENDPOINTTYPE_" + IniValue(Keys, "Type", "Unknown"), true);

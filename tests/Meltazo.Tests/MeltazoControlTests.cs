@@ -8,13 +8,15 @@ namespace Meltazo.Tests
 {
     public class MeltazoControlTests
     {
-        private const string CLSID = "{6712A0A7-C487-4A22-BB44-8A57D03265D8}";
-        private string PlaybackID = "{0.0.0.00000000}." + Guid.NewGuid().ToString("B");
-        private string RecordingID = "{0.0.1.00000000}." + Guid.NewGuid().ToString("B");
+        // The supported device's endpoints in stubs/AudioEndpoints.ini.
+        private const string CLSID = "{E924EF03-EA47-460F-AA31-165B8FB0BC0C}";
+        private const string PlaybackID = "{0.0.0.00000000}.{16d85924-8b16-47ac-b759-ed2b4513f5b1}";
+        private const string RecordingID = "{0.0.1.00000000}.{bbf014b2-810b-4a5c-b150-e3303a8930a0}";
 
         /// <summary>
         /// Binds, selects and claims control as MainWindow.InitializeDevice and
-        /// CheckDeviceControlPermissionState do.
+        /// CheckDeviceControlPermissionState do, then restores the defaults: the device of an
+        /// endpoint lives as long as the process, so each test starts from them.
         /// </summary>
         private MeltazoControl Bind(bool AWithRecording = true)
         {
@@ -27,6 +29,7 @@ namespace Meltazo.Tests
                 ctrl.SelectRecordingEndpoint(RecordingID);
             }
             Assert.True(ctrl.SetDeviceControlPermissionState(true));
+            ctrl.RestoreDefault();
             return ctrl;
         }
 
@@ -219,6 +222,19 @@ namespace Meltazo.Tests
         }
 
         [Fact]
+        public void FirmwareVersionIsAnsweredForTheDevicesOwnIDOnly()
+        {
+            // As MainWindow.GetFirmwareVersion asks for the G5's and the G1's firmware.
+            MeltazoControl ctrl = Bind(false);
+            stFirmwareVersionStringEx version = new stFirmwareVersionStringEx { dwVendorID = 0x41E, dwProductID = 0x3243 };
+            Assert.True(ctrl.GetFirmwareVersionStringEx(ref version));
+            Assert.Equal("1.2.0", new string(version.szFirmwareVersionString).TrimEnd('\0'));
+            Assert.Equal("BlasterX G5", new string(version.szDeviceDisplayName).TrimEnd('\0'));
+            version = new stFirmwareVersionStringEx { dwVendorID = 0x41E, dwProductID = 0x3245 };
+            Assert.False(ctrl.GetFirmwareVersionStringEx(ref version));
+        }
+
+        [Fact]
         public void FirmwareProfileSlots()
         {
             MeltazoControl ctrl = Bind();
@@ -335,6 +351,9 @@ namespace Meltazo.Tests
             Assert.Equal("", ctrl.GetCurrentRecordingEndpointID());
             Assert.False(ctrl.GetParamBool(MeltazoControlID.MicEchoEnable, out value));
             Assert.Equal(MalCtrlInitResult.BindHardwareFail, ctrl.BindRecordingEndpoint("", RecordingID));
+            // Only an endpoint of the endpoint data that names this CLSID is bound.
+            Assert.Equal(MalCtrlInitResult.BindHardwareFail, ctrl.BindRecordingEndpoint("{" + Guid.NewGuid() + "}", RecordingID));
+            Assert.Equal(MalCtrlInitResult.BindHardwareFail, ctrl.BindPlaybackEndpoint(CLSID, "{0.0.0.00000000}." + Guid.NewGuid().ToString("B")));
 
             ctrl.RemovePlaybackEndpoint(PlaybackID);
             Assert.Equal("", ctrl.GetCurrentPlaybackEndpointID());
