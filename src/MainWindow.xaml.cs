@@ -3650,6 +3650,7 @@ namespace Meltazo
             UpdateCheckStatus Result = AppUpdateManager.CheckApplicationUpdate();
             if (Result == UpdateCheckStatus.UpdateIsAvailable)
             {
+                // The update package tells the user which version it found.
             }
             else if (Result == UpdateCheckStatus.FailToCheck)
             {
@@ -4505,6 +4506,7 @@ namespace Meltazo
                 UpdateCheckStatus Result = FWUpdateManager.CheckFirmwareUpdate(Version, false);
                 if (Result == UpdateCheckStatus.UpdateIsAvailable)
                 {
+                    // The update package tells the user which version it found.
                 }
                 else if (Result == UpdateCheckStatus.FailToCheck)
                 {

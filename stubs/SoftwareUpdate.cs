@@ -1,12 +1,16 @@
 // Stand-in for the vendor's software and firmware update package. Nothing is downloaded: a check
 // compares the installed version with the newest one named in UpdateVersions.ini beside the
 // executable ([Software] <software ID>=<version>, [Firmware] <firmware ID>=<version>); an ID the
-// file does not name has no newer version.
+// file does not name has no newer version. As the package does with its own window, a check that
+// finds a newer version tells the user which one (a silent firmware check does not), and a check
+// started by ActivateSoftwareUpdate also tells "up to date" and "could not check". It shows
+// message boxes, so it is built into the program, not the library.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
+using System.Windows;
 
 namespace Meltazo
 {
@@ -21,18 +25,28 @@ namespace Meltazo
     {
         public static readonly TimeSpan AutoCheckInterval = TimeSpan.FromDays(1);
 
-        public static UpdateCheckStatus Check(string ASection, string AID, string AInstalledVersion)
+        /// <summary>
+        /// Shows the program's string AKey, filled with AArgs, on the program's UI thread.
+        /// </summary>
+        public static void Tell(string AKey, params object[] AArgs)
+        {
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                MeltazoUtil.ShowMessageBox(string.Format(MeltazoUtil.GetResourceString(AKey), AArgs), App.AppTitle, MessageBoxButton.OK)));
+        }
+
+        public static UpdateCheckStatus Check(string ASection, string AID, string AInstalledVersion, out string ANewest)
         {
             string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpdateVersions.ini");
+            ANewest = "";
             if (string.IsNullOrEmpty(AID) || !File.Exists(file))
                 return UpdateCheckStatus.FailToCheck;
 
-            string newest = Util.GetIniFileString(file, ASection, AID, "");
-            if (newest == "")
+            ANewest = Util.GetIniFileString(file, ASection, AID, "");
+            if (ANewest == "")
                 return UpdateCheckStatus.NoUpdateIsAvailable;
 
             // Dotted numbers compared part by part; a missing part counts as 0 ("1.2" = "1.2.0").
-            string[] newParts = newest.Split('.');
+            string[] newParts = ANewest.Split('.');
             string[] curParts = (AInstalledVersion ?? "").Split('.');
             for (int i = 0; i < Math.Max(newParts.Length, curParts.Length); i++)
             {
@@ -50,11 +64,12 @@ namespace Meltazo
     public static class CTSWUpdateLibrary
     {
         /// <summary>
-        /// Starts a check of the application at once, whenever the last one ran.
+        /// Starts a check of the application at once, whenever the last one ran, and tells its
+        /// result whatever it is.
         /// </summary>
         public static void ActivateSoftwareUpdate()
         {
-            AppUpdateManager.StartCheck(TimeSpan.Zero);
+            AppUpdateManager.StartCheck(TimeSpan.Zero, true);
         }
     }
 
@@ -86,9 +101,12 @@ namespace Meltazo
             string dat = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Util.GetAppExeNameWithoutExt() + ".dat");
             string softwareID = File.Exists(dat) ? Util.GetIniFileString(dat, "General", "SoftwareID", "") : "";
             Assembly exe = Assembly.GetEntryAssembly();
-            UpdateCheckStatus result = UpdateVersions.Check("Software", softwareID, (exe != null) ? exe.GetName().Version.ToString() : "");
+            string newest;
+            UpdateCheckStatus result = UpdateVersions.Check("Software", softwareID, (exe != null) ? exe.GetName().Version.ToString() : "", out newest);
             lock (checkLock)
                 checking = false;
+            if (result == UpdateCheckStatus.UpdateIsAvailable)
+                UpdateVersions.Tell("resStrMsgAppUpdateIsAvailable", newest);
             return result;
         }
 
@@ -97,10 +115,13 @@ namespace Meltazo
         /// </summary>
         public static void AutoCheckApplicationUpdate()
         {
-            StartCheck(UpdateVersions.AutoCheckInterval);
+            StartCheck(UpdateVersions.AutoCheckInterval, false);
         }
 
-        internal static void StartCheck(TimeSpan AInterval)
+        /// <summary>
+        /// ATellAll: tells "up to date" and "could not check" too.
+        /// </summary>
+        internal static void StartCheck(TimeSpan AInterval, bool ATellAll)
         {
             lock (checkLock)
             {
@@ -108,15 +129,20 @@ namespace Meltazo
                     return;
                 checking = true;
             }
-            Task.Run(() => CheckApplicationUpdate());
+            Task.Run(() =>
+            {
+                UpdateCheckStatus result = CheckApplicationUpdate();
+                if (ATellAll && (result != UpdateCheckStatus.UpdateIsAvailable))
+                    UpdateVersions.Tell((result == UpdateCheckStatus.NoUpdateIsAvailable) ? "resStrMsgAppIsUpToDate" : "resStrMsgFailToCheckUpdate");
+            });
         }
     }
 
     public static class FWUpdateManager
     {
         private static string firmwareID = "";
-        // Kept for the package's download request, which the stand-in does not make.
         private static string deviceName = "";
+        // Kept for the package's download request, which the stand-in does not make.
         private static string serialNumber = "";
         private static readonly Dictionary<string, DateTime> lastChecks = new Dictionary<string, DateTime>();
         private static bool checking = false;
@@ -157,8 +183,11 @@ namespace Meltazo
         {
             checking = true;
             lastChecks[firmwareID] = DateTime.Now;
-            UpdateCheckStatus result = UpdateVersions.Check("Firmware", firmwareID, AVersion);
+            string newest;
+            UpdateCheckStatus result = UpdateVersions.Check("Firmware", firmwareID, AVersion, out newest);
             checking = false;
+            if ((result == UpdateCheckStatus.UpdateIsAvailable) && !ASilent)
+                UpdateVersions.Tell("resStrFirmwareUpdateIsAvailable", deviceName, newest);
             return result;
         }
     }
