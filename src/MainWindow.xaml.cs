@@ -3663,6 +3663,7 @@ namespace Meltazo
             UpdateCheckStatus Result = AppUpdateManager.CheckApplicationUpdate();
             if (Result == UpdateCheckStatus.UpdateIsAvailable)
             {
+                // The update package tells the user which version it found.
             }
             else if (Result == UpdateCheckStatus.FailToCheck)
             {
@@ -4518,6 +4519,7 @@ namespace Meltazo
                 UpdateCheckStatus Result = FWUpdateManager.CheckFirmwareUpdate(Version, false);
                 if (Result == UpdateCheckStatus.UpdateIsAvailable)
                 {
+                    // The update package tells the user which version it found.
                 }
                 else if (Result == UpdateCheckStatus.FailToCheck)
                 {
