@@ -2046,8 +2046,7 @@ namespace Meltazo
                 try
                 {
                     if (_bitmap == null)
-                    { _bitmap = new System.Drawing.Bitmap(AppDomain.CurrentDomain.BaseDirectory + "//HeadphonesImages//" + Convert.ToString(arrayHeadphonesImage[cboxSelectionInInteger]));
-                      System.Drawing.ImageAnimator.Animate(_bitmap, OnFrameChanged); }
+                    { _bitmap = new System.Drawing.Bitmap(AppDomain.CurrentDomain.BaseDirectory + "//HeadphonesImages//" + Convert.ToString(arrayHeadphonesImage[cboxSelectionInInteger])); }
 
                     // GetHbitmap creates a GDI handle. The finally block deletes it after
                     // CreateBitmapSourceFromHBitmap, even when an exception is thrown.
