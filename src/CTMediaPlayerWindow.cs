@@ -40,7 +40,8 @@ namespace Meltazo
             mePlayer.UnloadedBehavior = MediaState.Manual;
             mePlayer.Stretch = Stretch.Uniform;
             mePlayer.MediaEnded += (s, e) => OnPlaybackEnded(MalCTMediaPlayerEventType.PlaybackCompleted);
-            mePlayer.MediaFailed += (s, e) => OnPlaybackEnded(MalCTMediaPlayerEventType.PlaybackStopped);
+            // A file that cannot be played ends as a finished playback, as a missing one does in Play.
+            mePlayer.MediaFailed += (s, e) => OnPlaybackEnded(MalCTMediaPlayerEventType.PlaybackCompleted);
             Content = mePlayer;
         }
 
@@ -84,8 +85,12 @@ namespace Meltazo
 
         public void Play()
         {
+            // A file that could not be opened ends at once as a finished playback.
             if (PlayerState == CTMFPLAYERSTATE.CTMFPLAYERSTATE_Closed)
+            {
+                NotifyCallbacks(MalCTMediaPlayerEventType.PlaybackCompleted);
                 return;
+            }
             if (ShowVideo && (PlayerSize.Width > 0) && (PlayerSize.Height > 0))
             {
                 UpdatePosition();
