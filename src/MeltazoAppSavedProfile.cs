@@ -1896,8 +1896,8 @@ namespace Meltazo
 
         /// <summary>
         /// Loads the file into AHashList as flat keys such as "info_version" or
-        /// "settings_surround_enable". Callers pass a fresh table, or MalXMLList to replace the
-        /// current profile; the table is not cleared here. When AConvertToMeltazoID is set, the
+        /// "settings_surround_enable". The file replaces what the table held, so MalXMLList passed
+        /// here becomes the current profile. When AConvertToMeltazoID is set, the
         /// known settings keys are re-keyed to MeltazoControlID values, so later lookups must use
         /// the enum rather than the string. The device ID check is skipped entirely when host
         /// profiles are saved. The version is only checked when APromptError is true, which means

@@ -10,7 +10,8 @@ namespace Meltazo
         /// element names below the root joined by "_", its text is stored under that key and each
         /// attribute under key + "_" + attribute name. For example
         /// &lt;profile&gt;&lt;info&gt;&lt;version&gt;2.0&lt;/version&gt;&lt;/info&gt;&lt;settings&gt;&lt;surround enable="true"/&gt;&lt;/settings&gt;&lt;/profile&gt;
-        /// gives "info_version" = "2.0" and "settings_surround_enable" = "true". Returns false when
+        /// gives "info_version" = "2.0" and "settings_surround_enable" = "true". What AHashList held
+        /// before is dropped, so it holds this file alone. Returns false, AHashList untouched, when
         /// the file cannot be read as XML.
         /// </summary>
         public static bool LoadXmlFile(string AFilename, Hashtable AHashList)
@@ -27,6 +28,7 @@ namespace Meltazo
             }
             if (xmlDoc.DocumentElement == null)
                 return false;
+            AHashList.Clear();
             foreach (XmlNode node in xmlDoc.DocumentElement.ChildNodes)
             {
                 if (node is XmlElement)

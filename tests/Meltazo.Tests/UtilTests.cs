@@ -94,5 +94,28 @@ namespace Meltazo.Tests
                 File.Delete(strFile);
             }
         }
+
+        [Fact]
+        public void SecondProfileLoadedIntoTheTableReplacesTheFirst()
+        {
+            string strFirst = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".xml");
+            string strSecond = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".xml");
+            File.WriteAllText(strFirst, "<profile><info><profile_name>Game</profile_name></info><settings><surround enable=\"true\" /><bass enable=\"true\" /></settings></profile>");
+            File.WriteAllText(strSecond, "<profile><info><profile_name>Music</profile_name></info><settings><surround enable=\"false\" /></settings></profile>");
+            try
+            {
+                Hashtable hash = new Hashtable();
+                Assert.True(XmlParserUtil.LoadXmlFile(strFirst, hash));
+                Assert.True(XmlParserUtil.LoadXmlFile(strSecond, hash));
+                Assert.Equal(2, hash.Count);
+                Assert.Equal("Music", hash["info_profile_name"]);
+                Assert.Equal("false", hash["settings_surround_enable"]);
+            }
+            finally
+            {
+                File.Delete(strFirst);
+                File.Delete(strSecond);
+            }
+        }
     }
 }
