@@ -22,11 +22,13 @@ namespace Meltazo
         {
             // Fill labels before ShowDialog, which blocks until the window closes.
             InitializeContent();
+            DefineWindowSize();
             this.ShowDialog();
         }
         private void DefineWindowSize()
         {
-            double MainWindowWidth = Application.Current.MainWindow.Width;
+            // The main window sizes to its content, so its Width stays NaN: the actual width is read.
+            double MainWindowWidth = Application.Current.MainWindow.ActualWidth;
 
             double OrigWidth = MeltazoUtil.GetResourceDouble("MainWindowDesignWidth");
             double Ratio = MainWindowWidth / OrigWidth;

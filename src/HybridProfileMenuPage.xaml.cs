@@ -270,8 +270,9 @@ namespace Meltazo
 
                 AInfo.ProfileName = AProfileList[i].DisplayName;
 
-                // A profile with no avatar file gets the built-in custom avatar image.
-                if (strAvatorFileName != null && strAvatorFileName != "")
+                // A profile with no avatar file, or one whose file is gone, gets the built-in
+                // custom avatar image.
+                if (strAvatorFileName != null && strAvatorFileName != "" && File.Exists(strAvatorFileName))
                 {
                     AInfo.AvtImage.Source = BitmapFrame.Create(new Uri(strAvatorFileName), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                 }
@@ -447,7 +448,7 @@ namespace Meltazo
                                     // Derives the highlight file name, for example
                                     // "C:\\av\\red.png" becomes "C:\\av\\red_over.png". Replace
                                     // acts on every ".png" in the path, not only the extension.
-                                    strAvatorFileName = strAvatorFileName.Replace(".png", "_over.png");
+                                    strAvatorFileName = strAvatorFileName?.Replace(".png", "_over.png");
                                     if (strAvatorFileName != null && strAvatorFileName != "")
                                     {
                                         if (File.Exists(strAvatorFileName))
@@ -478,7 +479,7 @@ namespace Meltazo
                 if ((AIndex >= 0) && (AIndex < AProfileList.Count))
                 {
                     strAvatorFileName = AProfileList[AIndex].AvatarFileName;
-                    strAvatorFileName = strAvatorFileName.Replace(".png", "_over.png");
+                    strAvatorFileName = strAvatorFileName?.Replace(".png", "_over.png");
                     if (strAvatorFileName != null && strAvatorFileName != "")
                     {
                         if (File.Exists(strAvatorFileName))
@@ -1165,7 +1166,7 @@ namespace Meltazo
                 // item.
                 string strProfileName = "ExportedProfile";
                 {
-                    if ((lastSelectedArrow >= 0) && (lastSelectedArrow <= lbProfiles.Items.Count))
+                    if ((lastSelectedArrow >= 0) && (lastSelectedArrow < lbProfiles.Items.Count))
                     {
                         strProfileName = (lbProfiles.Items[lastSelectedArrow] as ProfileInfo).ProfileName;
                     }

@@ -93,9 +93,7 @@ namespace Meltazo
         }
         void InitLEDPulsation()
         {
-            // Visibility of the pulsation slider is decided by the intensity control's
-            // availability, not by AdvLEDPulsation.
-            MeltazoUtil.ValidateControl(MeltazoControlID.AdvLEDIntensity, sldrPulsation);
+            MeltazoUtil.ValidateControl(MeltazoControlID.AdvLEDPulsation, sldrPulsation);
             lblPulsation.Visibility = sldrPulsation.Visibility;
             sldrPulsation.MinValue = 0;
             sldrPulsation.MaxValue = 3;

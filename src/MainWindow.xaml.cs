@@ -1890,6 +1890,7 @@ namespace Meltazo
             if (XPlusNotifyIcon != null)
             {
                XPlusNotifyIcon.Visible = false;
+               XPlusNotifyIcon.Dispose();
                XPlusNotifyIcon = null;
             }
 #endregion
@@ -3103,6 +3104,7 @@ namespace Meltazo
             if (XPlusNotifyIcon != null)
             {
                 XPlusNotifyIcon.Visible = false;
+                XPlusNotifyIcon.Dispose();
                 XPlusNotifyIcon = null;
             }
         }
@@ -4016,6 +4018,7 @@ namespace Meltazo
                 {
                     Util.PrintDebug("***** XPlusNotifyIcon already exists");
                     XPlusNotifyIcon.Visible = false;
+                    XPlusNotifyIcon.Dispose();
                     XPlusNotifyIcon = null;
                     XPlusTooltipIconTimer.Stop();
                 }
@@ -4024,7 +4027,7 @@ namespace Meltazo
                 if (FileName != "")
                 {
                     Assembly ass = Assembly.GetExecutingAssembly();
-                    System.IO.Stream Stm = ass.GetManifestResourceStream(FileName);
+                    using System.IO.Stream Stm = ass.GetManifestResourceStream(FileName);
                     XPlusNotifyIcon.Icon = new System.Drawing.Icon(Stm);
                 }
                 else

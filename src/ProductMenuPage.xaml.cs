@@ -150,8 +150,8 @@ namespace Meltazo
             // the adapter switch.
             if (cmbDeviceList.SelectedIndex >= 0)
             {
-                // Any exception from switching the adapter is swallowed and the page stays as it
-                // was.
+                // An exception from switching the adapter rebuilds the list, so that it shows the
+                // device in use again.
                 try
                 {
                     ComboBoxItem item = (ComboBoxItem)cmbDeviceList.SelectedItem;
@@ -168,6 +168,7 @@ namespace Meltazo
                 }
                 catch
                 {
+                    InitializeDeviceList();
                 }
             }
         }
@@ -191,7 +192,7 @@ namespace Meltazo
             // Clearing and refilling the combo box raises SelectionChanged; the guard stops those
             // events from switching the audio adapter and reinitializing the device.
             bUpdateUI = true;
-            Cursor cursorOld = Cursor;
+            Cursor cursorOld = Mouse.OverrideCursor;
             // The supported-device query can take time, so a wait cursor is shown until the list
             // is rebuilt.
             Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
@@ -273,8 +274,7 @@ namespace Meltazo
                 txtblkErrorMessage.Visibility = System.Windows.Visibility.Visible;
             }
 
-            // The saved value is the page's Cursor, not the earlier OverrideCursor, so a non-null
-            // page cursor stays as the override for the whole application afterwards.
+            // The override that was in force before the rebuild is restored.
             Mouse.OverrideCursor = cursorOld;
             bUpdateUI = bUpdateUIOld;
         }

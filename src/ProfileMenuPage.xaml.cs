@@ -680,12 +680,13 @@ namespace Meltazo
                     for (; i < mSpkEnhancementList.Count; i++)
                     {
                         // displayName holds two bytes per element. It is decoded as UTF-16 and cut
-                        // at the first NUL, which drops the unused tail of the fixed buffer.
+                        // at the first NUL, if any, which drops the unused tail of the fixed buffer.
                         bytes = new Byte[mSpkEnhancementList[i].displayName.Length * 2];
                         Buffer.BlockCopy(mSpkEnhancementList[i].displayName, 0, bytes, 0, bytes.Length);
                         str = System.Text.Encoding.Unicode.GetString(bytes);
                         strEndIndex = str.IndexOf('\0');
-                        str = str.Substring(0, strEndIndex);
+                        if (strEndIndex >= 0)
+                            str = str.Substring(0, strEndIndex);
 
                         AddComboBoxItem(cboxHpEQ, mSpkEnhancementList[i].SEPreset.speakerConfig, str);
                     }
@@ -805,8 +806,8 @@ namespace Meltazo
 
             selectedProfileIndex = MalProfileMgr.GetProfileIndex() - 1;
             // The bounds check guards against an index reported by the manager that is beyond the
-            // current profile list.
-            if (selectedProfileIndex >= 0 && selectedProfileIndex < CurrentProfileList.Count)
+            // current profile list or the five slots.
+            if (selectedProfileIndex >= 0 && selectedProfileIndex < CurrentProfileList.Count && selectedProfileIndex < rbtnProfile.Length)
             {
                 rbtnProfile[selectedProfileIndex].IsChecked = true;
                 GetProfileSBXProInfo();

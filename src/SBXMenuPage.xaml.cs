@@ -774,12 +774,11 @@ namespace Meltazo
             }
 
 
-            // The focused element is read and compared straight away with no change in between, so
-            // this check never refocuses.
+            // The effect window takes keyboard focus when shown, so the focus is given back after.
             IInputElement originFocus = Keyboard.FocusedElement;
+            ShowTHXEffect(sender, true);
             if (originFocus != null && originFocus != Keyboard.FocusedElement) 
                 originFocus.Focus();
-            ShowTHXEffect(sender, true);
         }
 
         private void CheckboxMouseLeave(object sender, MouseEventArgs e)

@@ -1456,8 +1456,8 @@ namespace Meltazo
                 else
                 {
                     // displayName holds UTF-16 chars, so the byte buffer is Length*2. The text is
-                    // cut at the first NUL, which also drops anything after it; the image paths
-                    // only trim NULs at the ends.
+                    // cut at the first NUL, if any, which also drops anything after it; the image
+                    // paths only trim NULs at the ends.
                     for (int i = 0; i < mSpkEnhancementList.Count; ++i)
                     {
                         // Work-around: ignore '\0' characters.
@@ -1466,7 +1466,8 @@ namespace Meltazo
                         string strRawData = Encoding.Unicode.GetString(rawBytes);
                         char delim = '\0';
                         int nIndex = strRawData.IndexOf(delim);
-                        strRawData = strRawData.Substring(0, nIndex);
+                        if (nIndex >= 0)
+                            strRawData = strRawData.Substring(0, nIndex);
                         AddComboBoxItem(cboxPick, mSpkEnhancementList[i].SEPreset.speakerConfig, strRawData);
                     }
 
@@ -1832,6 +1833,11 @@ namespace Meltazo
                     {
                         btnTest.Content = MeltazoUtil.GetResourceString("resStrTest");
                         isTestEnable = false;
+                        ckBassRedirection.IsEnabled = true;
+                        if (BassRedirectionOnOff == true)
+                            ckBassRedirection.IsChecked = true;
+                        else
+                            ckBassRedirection.IsChecked = false;
                         ctSpeakers.TurnOnAllPlaybackEffect(MeltazoCtrl, mainWin);
                     }
                 }
@@ -1981,7 +1987,9 @@ namespace Meltazo
                         // filled in list order.
                         MeltazoCtrl.SetParamSpkEnhancementPreset(MeltazoControlID.SpkEnhancementPreset, mSpkEnhancementList[cboxSelectionInInteger].SEPreset.index, 0x80000000);
 
-                        // Update Frequency
+                        // Update Frequency; the guard keeps the display change from being
+                        // written back to the device.
+                        IsCrossOverFreqUpdating = true;
                         double dFrequency;
                         if (MeltazoCtrl.GetParamDouble(MeltazoControlID.THXBassFreqValue, out dFrequency))
                         {
@@ -1995,6 +2003,7 @@ namespace Meltazo
                             sliderFreq.IsHitTestVisible = false;
                             sliderFreq.IsEnabled = false;
                         }
+                        IsCrossOverFreqUpdating = false;
                     }
                     catch { }
                 }
