@@ -175,12 +175,14 @@ namespace Meltazo
         public bool RegisterPlaybackMasterVolumeCallback(AudioLibMasterVolumeCallbackHandle ACallbackHandle)
         {
             // On products other than BlasterX, the Windows default console render endpoint is
-            // looked up here. On BlasterX, the endpoint must already have been set through
-            // UpdateWindowsPlaybackEndptID, and if it is still empty this returns false.
+            // looked up here, and a changed one moves the native registration to it. On BlasterX,
+            // the endpoint must already have been set through UpdateWindowsPlaybackEndptID, and
+            // if it is still empty this returns false.
             if (ProductInfo.GetMeltazoProductID() != MeltazoProductID.BlasterX)
             {
-                WindowsPlaybackEndptID = MalLgcyLib.GetWindowDefaultEndpointID(
-                    MeltazoLegacy.CTAUDENDPOINTDATAFLOW.CTAUDENDPOINTDATAFLOW_Render, MeltazoLegacy.CTAUDENDPOINTROLE.CTAUDENDPOINTROLE_Console);
+                bool bRegistered = false;
+                UpdateWindowsPlaybackEndptID(MalLgcyLib.GetWindowDefaultEndpointID(
+                    MeltazoLegacy.CTAUDENDPOINTDATAFLOW.CTAUDENDPOINTDATAFLOW_Render, MeltazoLegacy.CTAUDENDPOINTROLE.CTAUDENDPOINTROLE_Console), ref bRegistered);
             }
 
             // The handler joins the managed event even without an endpoint, so that the native

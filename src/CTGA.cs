@@ -18,7 +18,8 @@ namespace Meltazo
 {
     /// <summary>
     /// Static wrapper around one GoogleAnalytics.Core tracker. All state is shared across the
-    /// process. SendEvent and SendView do nothing until StartTracking has set theTracker.
+    /// process. SendEvent and SendView do nothing until StartTracking has set theTracker, and
+    /// after StopTracking.
     /// </summary>
     public class CTGA
     {
@@ -38,6 +39,11 @@ namespace Meltazo
         private static Tracker theTracker=null;
 
         private static bool IsTracking = false;
+
+        /// <summary>
+        /// The debug log's listener, opened by the first StartTracking and kept for later ones.
+        /// </summary>
+        private static TextWriterTraceListener m_DebugListener = null;
 
 
         /// <summary>
@@ -169,14 +175,14 @@ namespace Meltazo
             // Must run before the first Trace call below, because it is what switches m_bDebug on.
             string outputfile = GetDebugOutputFile();
 
-            if (!string.IsNullOrEmpty(outputfile))
+            if (!string.IsNullOrEmpty(outputfile) && (m_DebugListener == null))
             {
                 // The log lands on the current user's Desktop. It is opened in Append mode, so
                 // successive runs add to one file.
                 string debugfile = Environment.ExpandEnvironmentVariables("%userprofile%") + "\\Desktop\\" + outputfile;
 
-                var textListener = new TextWriterTraceListener(new FileStream(debugfile, FileMode.Append, FileAccess.Write));
-                Trace.Listeners.Add(textListener);
+                m_DebugListener = new TextWriterTraceListener(new FileStream(debugfile, FileMode.Append, FileAccess.Write));
+                Trace.Listeners.Add(m_DebugListener);
             }
 
             // at the first time, print out a timestamp
@@ -238,7 +244,8 @@ namespace Meltazo
         }
 
         /// <summary>
-        /// Keeps the manager and provider so that the next StartTracking can reuse them.
+        /// Keeps the manager and provider so that the next StartTracking can reuse them. The
+        /// closed tracker is dropped, so later hits are ignored.
         /// </summary>
         public static void StopTracking()
         {
@@ -246,6 +253,7 @@ namespace Meltazo
 
             if ((trackerManager != null) && (theTracker != null))
                 trackerManager.CloseTracker(theTracker);
+            theTracker = null;
         }
 
         /// <summary>
@@ -610,8 +618,8 @@ namespace Meltazo
         }
 
         /// <summary>
-        /// Device preset IDs 1 to 18 each map to one label. The labels must match the GUI strings
-        /// in CTAudioLocalizeString.cs.
+        /// Device preset IDs 1 to 18 each map to one label, and any other ID is sent as Custom. The
+        /// labels must match the GUI strings in CTAudioLocalizeString.cs.
         /// </summary>
         public static void TrackVoiceFXActivePreset(int nID, Int64 AValue)
         {
@@ -675,7 +683,7 @@ namespace Meltazo
                     break;
                 default:
                     strActiveVoicFXLabel = CTGA.strGALbCustom;
-                    return;
+                    break;
             }
 
             // Reported as category "Preset Selection", action "Voice FX", label set to the preset

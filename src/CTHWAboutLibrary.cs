@@ -33,6 +33,7 @@ namespace Meltazo
             public uint dwFlag;
             [MarshalAs(UnmanagedType.LPWStr)]
             public string szString_Credits;
+            [MarshalAs(UnmanagedType.LPWStr)]
             public string szString_Logo;
             [MarshalAs(UnmanagedType.LPWStr)]
             public string szString_URL;
@@ -52,6 +53,7 @@ namespace Meltazo
             public string szBFFDataFilePath;
             [MarshalAs(UnmanagedType.LPWStr)]
             public string szResourceCRLPath;
+            [MarshalAs(UnmanagedType.LPWStr)]
             public string szAboutBoxSkin;
             public IntPtr pParent;
             public int nLanguageID;
@@ -191,8 +193,11 @@ namespace Meltazo
             {
             }
 
-            // Placed after the try so that it runs even when a native call throws. When there are
-            // no credits, pCredits is IntPtr.Zero and this call does nothing.
+            // Placed after the try so that it runs even when a native call throws. The strings
+            // that StructureToPtr allocated for each credit are released before the block. When
+            // there are no credits, pCredits is IntPtr.Zero and this call does nothing.
+            for (int i = 0; i < structAbt.nNoOfCredits; i++)
+                Marshal.DestroyStructure<HKWNDABOUTBOX_CREDITS_STRUCT>(structAbt.pCredits + i * Marshal.SizeOf<HKWNDABOUTBOX_CREDITS_STRUCT>());
             Marshal.FreeHGlobal(structAbt.pCredits);
         }
 

@@ -46,15 +46,15 @@ namespace Meltazo
 
         public void Uninitialize()
         {
-            // The field is cleared before the native unregister. The unregister call below does
-            // not take the delegate, so the order only affects when it can be collected.
-            CTCamUSBConnectionCallbackProc = null;
-
+            // The field is cleared only after the native unregister, so the delegate cannot be
+            // collected while the library may still call it.
             if (bInit)
             {
                 int result = CTCamUSBConLib.CTUnregisterEventCallback();
                 Util.PrintDebug("***** CamUSBConMgr::Uninitialize(), CTUnregisterEventCallback result = " + result.ToString());
             }
+
+            CTCamUSBConnectionCallbackProc = null;
         }
 
         private void CamUSBConCallbackFunc(UIntPtr lpEvent)

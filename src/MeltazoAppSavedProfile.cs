@@ -818,13 +818,15 @@ namespace Meltazo
         }
 
         /// <summary>
-        /// Never returns 0, even for equal IDs, so the sort order of equal IDs is not stable.
+        /// Equal IDs compare as 0; the sort order of equal IDs is not stable.
         /// </summary>
         int ProfileIDComparisonFunction(MeltazoAppSavedProfileInfo p1, MeltazoAppSavedProfileInfo p2)
         {
             // Both IDs must parse.
             if (int.Parse(p1.ContentXMLList["info_profile_id"].ToString()) > int.Parse(p2.ContentXMLList["info_profile_id"].ToString()))
                 return 1;
+            if (int.Parse(p1.ContentXMLList["info_profile_id"].ToString()) == int.Parse(p2.ContentXMLList["info_profile_id"].ToString()))
+                return 0;
 
             return -1;
         }
@@ -2187,10 +2189,9 @@ namespace Meltazo
             if (CheckIDModified(AHashList, MeltazoControlID.EqualizerBand9)) return false;
             if (CheckIDModified(AHashList, MeltazoControlID.EqualizerBand10)) return false;
 
-            // The table is keyed by control IDs after conversion, so the plain string "scout_mode"
-            // would only be present if the loader kept it unconverted. When it is absent, the
-            // scout mode comparison is skipped.
-            if (AHashList.ContainsKey(strXMLScoutMode))
+            // The table is keyed by control IDs after conversion. When the profile holds no scout
+            // mode, the scout mode comparison is skipped.
+            if (AHashList.ContainsKey(MeltazoControlID.ScoutModeOnOff))
             {
                 if (CheckIDModified(AHashList, MeltazoControlID.ScoutModeOnOff)) return false;
             }

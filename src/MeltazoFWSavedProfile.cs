@@ -156,9 +156,9 @@ namespace Meltazo
 				if (SndCoreObject.GetParamInt(MeltazoControlID.ProfileNum, out nCount))
 				{
 					bool bValidateProfileAvatarID = SndCoreObject.ValidateParamInfo(MeltazoControlID.ProfileAvatarID);
-					// Profiles whose info query fails are skipped. List positions then stop
-					// matching device ProfileIndex values, while other methods treat the list
-					// position as the device index.
+					// A profile whose info query fails keeps its place with an empty entry, so
+					// that list positions match device ProfileIndex values, which other methods
+					// treat as one.
 					for (int i = 0; i < nCount; i++)
 					{
 						VellaZa.stProfileInfo ProfileInfo = new VellaZa.stProfileInfo();
@@ -181,6 +181,8 @@ namespace Meltazo
 
 							FWSavedProfileList.Add(AFWSavedProfile);
 						}
+						else
+							FWSavedProfileList.Add(new FWSavedProfileObject() { ProfileIndex = (uint)i });
 					}
 
 					// Passing true asks listeners to refresh profile details right away after a

@@ -33,7 +33,7 @@ namespace Meltazo
         const string MalAppGUIDZxRi = "E1911E91-1876-4AFF-BB37-918E88A39B85";
         const string MalAppGUIDMB5 = "2C6FE110-DD6B-43fe-B9C0-D0352401FE6F";
         const string MalAppGUIDHunterAnalog = "69A95BEB-D546-4cf8-BDA4-57C396745987";
-        const string MalAppGUIDHunterUSB = "BB5C7E6E-D2D2-4A6C-9E54-118201456D0C";
+        const string MalAppGUIDHunterUSB = "69820E50-D662-451F-B477-EEF3A0807E06";
         const string MalAppGUIDApollo8 = "3E430A04-F545-4F3D-BCB4-400F8525FC1D";
         const string MalAppGUIDApollo18 = "4E6AA291-AB2B-48CC-BDD5-051C7534DDD7";
         const string MalAppGUIDApollo28 = "DC2544CA-5537-4DF3-8BAD-C4B3A7751698";
@@ -166,6 +166,10 @@ namespace Meltazo
 
                         case MalAppGUIDSW20:
                             MalProductID = MeltazoProductID.SW20;
+                            break;
+
+                        case MalAppGUIDZeta:
+                            MalProductID = MeltazoProductID.Zeta;
                             break;
 
                         case MalAppGUIDU2:
