@@ -31,7 +31,7 @@ namespace Meltazo
 
             this.MalProfileMgr = AProfileMgr;
 
-            HotKeyMgr.HotKeyStatusChanged += OnHotKeytatusChangeCallback;
+            HotKeyMgr.HotKeyStatusChanged += OnHotKeyStatusChangeCallback;
 
             // The title is upper-cased in code, so the XAML text can stay in normal case.
             this.tboxScoutTitle.Text = this.tboxScoutTitle.Text.ToUpper();
@@ -172,9 +172,9 @@ namespace Meltazo
         /// </summary>
         public static SolidColorBrush GetHotKeyTextColor(uint ARegistered)
         {
-            if (ARegistered == (uint)MalConst.S_OK)
+            if (ARegistered == MalConst.S_OK)
                 return MeltazoUtil.GetResourceSolidColorBrush("MainFontBrush");
-            else if (ARegistered == (uint)MalConst.S_FALSE)
+            else if (ARegistered == MalConst.S_FALSE)
                 return MeltazoUtil.GetResourceSolidColorBrush("MainFontDisableBrush");
             else
                 return MeltazoUtil.GetAlertTextColor();
@@ -357,7 +357,7 @@ namespace Meltazo
 		/// Ignores status changes for endpoints other than the current playback or recording
 		/// device.
 		/// </summary>
-		private void OnHotKeytatusChangeCallback( string AEndpointID )
+		private void OnHotKeyStatusChangeCallback( string AEndpointID )
 		{
 			if( AEndpointID == MalCtrl.GetCurrentPlaybackEndpointID() || AEndpointID == MalCtrl.GetCurrentRecordingEndpointID() )
 				this.UpdateScoutHotKey();
