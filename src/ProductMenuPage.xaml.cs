@@ -42,12 +42,12 @@ namespace Meltazo
         // INPUT  : AudioLib - Audio library
         // RETURN : None
         /////////////////////////////////////
-        public ProductMenuPage(CTAudioLibrary AudioLib, MeltazoControl ACtrl, MainWindow mainWinTemp)
+        public ProductMenuPage(CTAudioLibrary AudioLib, MeltazoControl ACtrl, MainWindow AMainWin)
         {
             InitializeComponent();
             AudioLibrary = AudioLib;
             MalCtrl = ACtrl;
-            mainWin = mainWinTemp;
+            mainWin = AMainWin;
         }
 
         /// <summary>
