@@ -16,8 +16,8 @@ namespace Meltazo
     public partial class HybridProfileMenuPage : MeltazoPage
     {
         /// <summary>
-        /// Optional; every use is null-checked, and a null manager makes the page behave as a
-        /// single-profile device with no hardware slots.
+        /// The firmware slot manager is optional; every use of it is null-checked, and without it
+        /// the page behaves as a single-profile device with no hardware slots.
         /// </summary>
         private MeltazoAppSavedProfile MalAppProfileMgr = null;
         private MeltazoFWSavedProfile MalFWProfileMgr = null;
@@ -264,7 +264,7 @@ namespace Meltazo
             List<MeltazoAppSavedProfileInfo> AProfileList = MalAppProfileMgr.GetProfileList();
             for (int i = 0; i < AProfileList.Count; i++)
             {
-                string strAvatorFileName = AProfileList[i].AvatarFileName;
+                string strAvatarFileName = AProfileList[i].AvatarFileName;
 
                 ProfileInfo AInfo = new ProfileInfo();
 
@@ -272,9 +272,9 @@ namespace Meltazo
 
                 // A profile with no avatar file, or one whose file is gone, gets the built-in
                 // custom avatar image.
-                if (strAvatorFileName != null && strAvatorFileName != "" && File.Exists(strAvatorFileName))
+                if (strAvatarFileName != null && strAvatarFileName != "" && File.Exists(strAvatarFileName))
                 {
-                    AInfo.AvtImage.Source = BitmapFrame.Create(new Uri(strAvatorFileName), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+                    AInfo.AvtImage.Source = BitmapFrame.Create(new Uri(strAvatarFileName), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                 }
                 else
                 {
@@ -317,7 +317,7 @@ namespace Meltazo
 
             for (int i = 0; i < AFWProfileList.Count; i++)
             {
-                string strAvatorFileName;
+                string strAvatarFileName;
 
                 ProfileInfo AInfo = new ProfileInfo();
 
@@ -325,10 +325,10 @@ namespace Meltazo
 
                 // ToString is called on the result before the empty check, so a null avatar from
                 // the manager fails here and does not take the fallback branch.
-                strAvatorFileName = MalFWProfileMgr.GetProfileAvatarByEnumIndex(i).ToString();
-                if (strAvatorFileName != null && strAvatorFileName != "")
+                strAvatarFileName = MalFWProfileMgr.GetProfileAvatarByEnumIndex(i).ToString();
+                if (strAvatarFileName != null && strAvatarFileName != "")
                 {
-                    AInfo.AvtImage.Source = BitmapFrame.Create(new Uri(strAvatorFileName), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+                    AInfo.AvtImage.Source = BitmapFrame.Create(new Uri(strAvatarFileName), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                 }
                 else
                 {
@@ -371,19 +371,19 @@ namespace Meltazo
         {
 
             List<MeltazoAppSavedProfileInfo> AProfileList = MalAppProfileMgr.GetProfileList();
-            string strAvatorFileName;
+            string strAvatarFileName;
 
             // Checks the index against both the list box and the manager list, because the two can
             // differ in length between a manager change and the rebuild.
             if ((lastSelected >= 0) && (lastSelected < lbProfiles.Items.Count) && (lastSelected < AProfileList.Count))
             {
-                strAvatorFileName = AProfileList[lastSelected].AvatarFileName;
-                if (strAvatorFileName != null && strAvatorFileName != "")
+                strAvatarFileName = AProfileList[lastSelected].AvatarFileName;
+                if (strAvatarFileName != null && strAvatarFileName != "")
                 {
                     // A missing avatar file leaves the current image in place; the fallback image
                     // is used only when no avatar name is set at all.
-                    if (File.Exists(strAvatorFileName))
-                        (lbProfiles.Items[lastSelected] as ProfileInfo).AvtImage.Source = BitmapFrame.Create(new Uri(strAvatorFileName), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+                    if (File.Exists(strAvatarFileName))
+                        (lbProfiles.Items[lastSelected] as ProfileInfo).AvtImage.Source = BitmapFrame.Create(new Uri(strAvatarFileName), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                 }
                 else
                 {
@@ -435,24 +435,23 @@ namespace Meltazo
                     {
                         for (int i = 0; i < AProfileList.Count; i++)
                         {
-                            string strTempProfileName = AProfileList[i].DisplayName;
                             if (strCurrentProfile == AProfileList[i].DisplayName)
                             {
-                                bool ATemp = false;
-                                ATemp = AProfileList[i].ProfileType == MeltazoAppSavedProfileType.ProfileTypeStandard;
-                                if (AIsFactoryProfile == ATemp)
+                                bool AIsStandardProfile = false;
+                                AIsStandardProfile = AProfileList[i].ProfileType == MeltazoAppSavedProfileType.ProfileTypeStandard;
+                                if (AIsFactoryProfile == AIsStandardProfile)
                                 {
                                     lbProfiles.SelectedIndex = i;
 
-                                    strAvatorFileName = AProfileList[i].AvatarFileName;
+                                    strAvatarFileName = AProfileList[i].AvatarFileName;
                                     // Derives the highlight file name, for example
                                     // "C:\\av\\red.png" becomes "C:\\av\\red_over.png". Replace
                                     // acts on every ".png" in the path, not only the extension.
-                                    strAvatorFileName = strAvatorFileName?.Replace(".png", "_over.png");
-                                    if (strAvatorFileName != null && strAvatorFileName != "")
+                                    strAvatarFileName = strAvatarFileName?.Replace(".png", "_over.png");
+                                    if (strAvatarFileName != null && strAvatarFileName != "")
                                     {
-                                        if (File.Exists(strAvatorFileName))
-                                            (lbProfiles.Items[i] as ProfileInfo).AvtImage.Source = BitmapFrame.Create(new Uri(strAvatorFileName), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+                                        if (File.Exists(strAvatarFileName))
+                                            (lbProfiles.Items[i] as ProfileInfo).AvtImage.Source = BitmapFrame.Create(new Uri(strAvatarFileName), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                                     }
                                     else
                                     {
@@ -478,12 +477,12 @@ namespace Meltazo
                 lbProfiles.SelectedIndex = AIndex;
                 if ((AIndex >= 0) && (AIndex < AProfileList.Count))
                 {
-                    strAvatorFileName = AProfileList[AIndex].AvatarFileName;
-                    strAvatorFileName = strAvatorFileName?.Replace(".png", "_over.png");
-                    if (strAvatorFileName != null && strAvatorFileName != "")
+                    strAvatarFileName = AProfileList[AIndex].AvatarFileName;
+                    strAvatarFileName = strAvatarFileName?.Replace(".png", "_over.png");
+                    if (strAvatarFileName != null && strAvatarFileName != "")
                     {
-                        if (File.Exists(strAvatorFileName))
-                            (lbProfiles.Items[AIndex] as ProfileInfo).AvtImage.Source = BitmapFrame.Create(new Uri(strAvatorFileName), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+                        if (File.Exists(strAvatarFileName))
+                            (lbProfiles.Items[AIndex] as ProfileInfo).AvtImage.Source = BitmapFrame.Create(new Uri(strAvatarFileName), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                     }
                     else
                     {
@@ -547,47 +546,47 @@ namespace Meltazo
             {
 
                 int AActiveSlot = MalFWProfileMgr.GetEnumIndexOfCurrentActiveProfile();
-                String strAvatorFileName = "";
+                String strAvatarFileName = "";
 
                 int AIndex = 0;
 
                 //Slot 0
                 if (AActiveSlot == AIndex)
                 {
-                    strAvatorFileName = MalFWProfileMgr.GetProfileAvatarByEnumIndex_Selected(AIndex).ToString();
+                    strAvatarFileName = MalFWProfileMgr.GetProfileAvatarByEnumIndex_Selected(AIndex).ToString();
                 }
                 else
                 {
-                    strAvatorFileName = MalFWProfileMgr.GetProfileAvatarByEnumIndex(AIndex).ToString();
+                    strAvatarFileName = MalFWProfileMgr.GetProfileAvatarByEnumIndex(AIndex).ToString();
                 }
 
-                imgToplineProfile0Avatar.Source = BitmapFrame.Create(new Uri(strAvatorFileName), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+                imgToplineProfile0Avatar.Source = BitmapFrame.Create(new Uri(strAvatarFileName), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
 
                 //Slot 1
                 AIndex = 1;
                 if (AActiveSlot == AIndex)
                 {
-                    strAvatorFileName = MalFWProfileMgr.GetProfileAvatarByEnumIndex_Selected(AIndex).ToString(); ;
+                    strAvatarFileName = MalFWProfileMgr.GetProfileAvatarByEnumIndex_Selected(AIndex).ToString(); ;
                 }
                 else
                 {
-                    strAvatorFileName = MalFWProfileMgr.GetProfileAvatarByEnumIndex(AIndex).ToString();;
+                    strAvatarFileName = MalFWProfileMgr.GetProfileAvatarByEnumIndex(AIndex).ToString();;
                 }
 
-                imgToplineProfile1Avatar.Source = BitmapFrame.Create(new Uri(strAvatorFileName), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+                imgToplineProfile1Avatar.Source = BitmapFrame.Create(new Uri(strAvatarFileName), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
 
                 //Slot 2
                 AIndex = 2;
                 if (AActiveSlot == AIndex)
                 {
-                    strAvatorFileName = MalFWProfileMgr.GetProfileAvatarByEnumIndex_Selected(AIndex).ToString(); ;
+                    strAvatarFileName = MalFWProfileMgr.GetProfileAvatarByEnumIndex_Selected(AIndex).ToString(); ;
                 }
                 else
                 {
-                    strAvatorFileName = MalFWProfileMgr.GetProfileAvatarByEnumIndex(AIndex).ToString();;
+                    strAvatarFileName = MalFWProfileMgr.GetProfileAvatarByEnumIndex(AIndex).ToString();;
                 }
 
-                imgToplineProfile2Avatar.Source = BitmapFrame.Create(new Uri(strAvatorFileName), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+                imgToplineProfile2Avatar.Source = BitmapFrame.Create(new Uri(strAvatarFileName), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
             }
             catch
             {
