@@ -185,7 +185,7 @@ namespace Meltazo
             // Every canvas child must be an Image, or this cast throws.
             foreach (Image child in CanvasSpeakerMoving.Children)
             {
-                child.PreviewMouseDown += new MouseButtonEventHandler(MouseDown);
+                child.PreviewMouseDown += new MouseButtonEventHandler(ImageMouseDown);
                 child.MouseEnter += new MouseEventHandler(ImageMouseEnter);
                 child.MouseLeave += new MouseEventHandler(ImageMouseLeave);
                 child.Cursor = Cursors.Arrow;
@@ -237,7 +237,7 @@ namespace Meltazo
         }
 
         //mouse down event for moving speaker image
-        private void MouseDown(object sender, MouseButtonEventArgs e)
+        private void ImageMouseDown(object sender, MouseButtonEventArgs e)
         {
             if (isTestEnable == false)
             {
@@ -980,13 +980,13 @@ namespace Meltazo
         // Get BassManagement Frequency
         private double GetBassManagementFrequency()
         {
-            double bBassMgtValue = 0.0;
+            double dBassMgtValue = 0.0;
             // A failed read reports 0.0 as the frequency.
-            if (!MeltazoCtrl.GetParamDouble(MeltazoControlID.SpkSwfMgtFreqValue, out bBassMgtValue))
+            if (!MeltazoCtrl.GetParamDouble(MeltazoControlID.SpkSwfMgtFreqValue, out dBassMgtValue))
             {
-                bBassMgtValue = 0.0;
+                dBassMgtValue = 0.0;
             }
-            return bBassMgtValue;
+            return dBassMgtValue;
         }
 
         // Get BassManagement
@@ -1040,10 +1040,10 @@ namespace Meltazo
             sliderFreq.IsHitTestVisible = true;
             sliderFreq.IsEnabled = true;
 
-            double bBassMgtValue;
-            if (MeltazoCtrl.GetParamDouble(MeltazoControlID.SpkSwfMgtFreqValue, out bBassMgtValue))
+            double dBassMgtValue;
+            if (MeltazoCtrl.GetParamDouble(MeltazoControlID.SpkSwfMgtFreqValue, out dBassMgtValue))
             {
-                sliderFreq.Value = bBassMgtValue;
+                sliderFreq.Value = dBassMgtValue;
             }
         }
 
