@@ -742,7 +742,7 @@ namespace Meltazo
                     // matching entry sets bStereoWithVirtual for the whole list, and that flag
                     // then changes how IsSpkConfigMatched compares configs and how the selection
                     // handler writes SpkConfig.
-                    UInt32 spkConfigMask = (UInt32)spkConfigList[i].speakerMask;
+                    UInt32 spkConfigMask = spkConfigList[i].speakerMask;
                     //Check if stereo
                     if (((((spkConfigMask & 4294963200) >> 12) & 4095) == 3) && ((spkConfigMask & 4095) != 3))
                     {
@@ -2390,7 +2390,7 @@ namespace Meltazo
 
                     // A value of 1 selects the high-gain radio. Any other readable value selects
                     // normal gain.
-                    if (uiLoadSettings == 1)
+                    if (uiLoadSettings == (UInt32)etEnumHeadphoneLoadSelect.eEnumHeadphoneLoadSelect_600Ohms)
                         rbtnHpHighGain.IsChecked = true;
                     else
                         rbtnHpNormalGain.IsChecked = true;
