@@ -599,9 +599,9 @@ namespace Meltazo
         /// Hardware IDs are compared as exact strings in the "USB_VID_xxxx_PID_xxxx" form, so any
         /// other casing or formatting never matches.
         /// </summary>
-        public static bool IsU3B20Device(string AHardwardID)
+        public static bool IsU3B20Device(string AHardwareID)
         {
-            return (AHardwardID == MalHWIDU2) || (AHardwardID == MalHWIDU1) || (AHardwardID == MalHWIDU3C);
+            return (AHardwareID == MalHWIDU2) || (AHardwareID == MalHWIDU1) || (AHardwareID == MalHWIDU3C);
         }//IsU3B20Device
 
         public static bool IsHeadsetProduct()
