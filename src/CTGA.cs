@@ -623,72 +623,72 @@ namespace Meltazo
         /// </summary>
         public static void TrackVoiceFXActivePreset(int nID, Int64 AValue)
         {
-            String strActiveVoicFXLabel = "";
+            String strActiveVoiceFXLabel = "";
 
             switch (nID)
             {
                 case 9:
-                    strActiveVoicFXLabel = CTGA.strGALbAlienBrute;
+                    strActiveVoiceFXLabel = CTGA.strGALbAlienBrute;
                     break;
                 case 10:
-                    strActiveVoicFXLabel = CTGA.strGALbAlienInfiltrator;
+                    strActiveVoiceFXLabel = CTGA.strGALbAlienInfiltrator;
                     break;
                 case 16:
-                    strActiveVoicFXLabel = CTGA.strGALbDeepVoice;
+                    strActiveVoiceFXLabel = CTGA.strGALbDeepVoice;
                     break;
                 case 18:
-                    strActiveVoicFXLabel = CTGA.strGALbDemon;
+                    strActiveVoiceFXLabel = CTGA.strGALbDemon;
                     break;
                 case 8:
-                    strActiveVoicFXLabel = CTGA.strGALbDwarf;
+                    strActiveVoiceFXLabel = CTGA.strGALbDwarf;
                     break;
                 case 5:
-                    strActiveVoicFXLabel = CTGA.strGALbElderly;
+                    strActiveVoiceFXLabel = CTGA.strGALbElderly;
                     break;
                 case 7:
-                    strActiveVoicFXLabel = CTGA.strGALbElf;
+                    strActiveVoiceFXLabel = CTGA.strGALbElf;
                     break;
                 case 13:
-                    strActiveVoicFXLabel = CTGA.strGALbEmo;
+                    strActiveVoiceFXLabel = CTGA.strGALbEmo;
                     break;
                 case 2:
-                    strActiveVoicFXLabel = CTGA.strGALbFemaleToMale;
+                    strActiveVoiceFXLabel = CTGA.strGALbFemaleToMale;
                     break;
                 case 15:
-                    strActiveVoicFXLabel = CTGA.strGALbFromUpNorth;
+                    strActiveVoiceFXLabel = CTGA.strGALbFromUpNorth;
                     break;
                 case 3:
-                    strActiveVoicFXLabel = CTGA.strGALbMaleToFemale;
+                    strActiveVoiceFXLabel = CTGA.strGALbMaleToFemale;
                     break;
                 case 12:
-                    strActiveVoicFXLabel = CTGA.strGALbMarine;
+                    strActiveVoiceFXLabel = CTGA.strGALbMarine;
                     break;
                 case 17:
-                    strActiveVoicFXLabel = CTGA.strGALbMunchkin;
+                    strActiveVoiceFXLabel = CTGA.strGALbMunchkin;
                     break;
                 case 1:
-                    strActiveVoicFXLabel = CTGA.strGALbNeutral;
+                    strActiveVoiceFXLabel = CTGA.strGALbNeutral;
                     break;
                 case 6:
-                    strActiveVoicFXLabel = CTGA.strGALbOrc;
+                    strActiveVoiceFXLabel = CTGA.strGALbOrc;
                     break;
                 case 11:
-                    strActiveVoicFXLabel = CTGA.strGALbRobot;
+                    strActiveVoiceFXLabel = CTGA.strGALbRobot;
                     break;
                 case 4:
-                    strActiveVoicFXLabel = CTGA.strGALbScrappyKid;
+                    strActiveVoiceFXLabel = CTGA.strGALbScrappyKid;
                     break;
                 case 14:
-                    strActiveVoicFXLabel = CTGA.strGALbUnstable;
+                    strActiveVoiceFXLabel = CTGA.strGALbUnstable;
                     break;
                 default:
-                    strActiveVoicFXLabel = CTGA.strGALbCustom;
+                    strActiveVoiceFXLabel = CTGA.strGALbCustom;
                     break;
             }
 
             // Reported as category "Preset Selection", action "Voice FX", label set to the preset
             // name, and the caller's value.
-            SendEvent(CTGA.strGACatPresetSelection, CTGA.strGAActVoiceFX, strActiveVoicFXLabel, AValue);
+            SendEvent(CTGA.strGACatPresetSelection, CTGA.strGAActVoiceFX, strActiveVoiceFXLabel, AValue);
         }
         #endregion
 
