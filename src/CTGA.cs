@@ -323,7 +323,7 @@ namespace Meltazo
         }
 
         /// <summary>
-        /// Assign the Application's IOurface size
+        /// Assign the Application's screen size
         /// </summary>
         /// <param name="AScreenRect"></param>
         public static void SetScreenRect(Rectangle AScreenRect)
@@ -529,7 +529,7 @@ namespace Meltazo
         {
             const Int32 BufferSize = 1024;
 
-            string s = new string(' ', 1024);
+            string s = new string(' ', BufferSize);
             GetPrivateProfileString(category, key, defaultValue, s, BufferSize, iniFile);
 
             // The native call terminates the value with '\0'; only the text before the first
