@@ -108,8 +108,6 @@ namespace Meltazo
             DeviceNotifyProc = new MeltazoLegacy.PFNCTREGISTERNOTIFYPROC(DeviceNotifyProcedure);
             WindowsPlaybackVolumeCallbackProc = new MeltazoLegacy.PFNCTREGISTERVOLUMEPROC(WindowsPlaybackVolumeCallbackProcedure);
 
-            MeltazoProductID dwMeltazoProductID = ProductInfo.GetMeltazoProductID();
-
             DeviceNotifyRegistered = MeltazoLegacy.CSCTRegisterNotificationCallback(DeviceNotifyProc, 0, ref DeviceNotifyHandle) == MeltazoLegacy.CTAUDENDPOINTRESULT.CTAUDENDPOINTRESULT_Success;
         }
 
@@ -639,9 +637,9 @@ namespace Meltazo
         {
             if (WindowsPlaybackEndptID != "")
             {
-                bool AMute = false;
-                if (MeltazoLegacy.CSCTGetMute(WindowsPlaybackEndptID, ref AMute) == MeltazoLegacy.CTAUDENDPOINTRESULT.CTAUDENDPOINTRESULT_Success)
-                    return AMute;
+                bool bMute = false;
+                if (MeltazoLegacy.CSCTGetMute(WindowsPlaybackEndptID, ref bMute) == MeltazoLegacy.CTAUDENDPOINTRESULT.CTAUDENDPOINTRESULT_Success)
+                    return bMute;
                 else
                     return false;
             }
