@@ -26,7 +26,7 @@ namespace Meltazo
     public delegate void EncoderStatusChangedEventHandle();
     public delegate void MalCTMediaPlayerEventDelegate(MalCTMediaPlayerEventType eventType);
     /// <summary>
-    /// Unknown is last (6), so new event kinds inserted before it would change its number.
+    /// The values are explicit, so Unknown stays 6 whatever event kinds are added before it.
     /// </summary>
     public enum MalCTMediaPlayerEventType
     {
