@@ -1209,7 +1209,7 @@ namespace Meltazo
             else if (CTAudLib.RecordingEndpointID != "")
                 CTAudLib.HardwareID = MalLgcyLib.GetHardwareID(CTAudLib.RecordingEndpointID);
             Util.PrintDebug("CTAudLib.HardwareID = " + CTAudLib.HardwareID);
-            string ARenderEndpointID = MalLgcyLib.GetCurrentEndpointGUID(CTAudLib.PlaybackEndpointID);
+            string RenderEndpointID = MalLgcyLib.GetCurrentEndpointGUID(CTAudLib.PlaybackEndpointID);
 
            
             // Update Product Title Logo
@@ -1726,7 +1726,7 @@ namespace Meltazo
                             }
                             if (!bSelected)
                             {
-                                //if the current page is in other main buttons, we bSelected the page, then try to avoit change the page after expand
+                                //if the current page is in other main buttons, we selected the page, then try to avoit change the page after expand
                                 for (i = 0; i < MeltazoMainButtonList.Count; i++)
                                 {
                                     if (MeltazoMainButtonList[i].FeaturesID == CurrentPageID)
@@ -3350,7 +3350,7 @@ namespace Meltazo
             {
                 // The previously active button is captured before state changes, so that its
                 // settings list can be collapsed.
-                CTProfileButton LastSponsorMainButton = GetSettingsSelectedMainButton();
+                CTProfileButton LastSettingsSelectedMainButton = GetSettingsSelectedMainButton();
                 if (CurrentMainButton != null)
                 {
                     CurrentMainButton.SettingsSelected = false;
@@ -3362,7 +3362,7 @@ namespace Meltazo
                     UnselectPageGroup(false, true, true);
                     AMainButton.CurrentSelected = true;
                     AMainButton.SettingsSelected = true;
-                    HideFeaturesListBox(LastSponsorMainButton);
+                    HideFeaturesListBox(LastSettingsSelectedMainButton);
                     if (AAnimatePage)
                         AnimateToMalcomPage(AMainButton.FeaturesID);
                     else
@@ -3395,7 +3395,7 @@ namespace Meltazo
         private void UnselectPageGroup(bool AMainButton, bool AFeatureListBox, bool ADeviceButton)
         {
             if (AMainButton)
-            {//Spkssettings and Mic settings two buttons forms a group and can be bSelected or unbSelected together
+            {//Spkssettings and Mic settings two buttons forms a group and can be selected or unselected together
                 if (btnSpkSettings.SettingsSelected)
                 {
                     btnSpkSettings.SettingsSelected = false;
@@ -3906,7 +3906,7 @@ namespace Meltazo
 
         private void HideFeaturesListBox(CTProfileButton AMainButton)
         {
-            //If AMainButton means the last bSelected main button has been changed..
+            //If AMainButton means the last selected main button has been changed..
             if (AMainButton == CurrentMainButton)
                 return;
             if (AMainButton != null)
@@ -4360,7 +4360,7 @@ namespace Meltazo
         }
 
         /// <summary>
-        /// Update the radio button status (if the page tab is switched not by user clicking the radio button, such as double bSelected a device name
+        /// Update the radio button status (if the page tab is switched not by user clicking the radio button, such as double selected a device name
         /// </summary>
         private void UpdateRadioButtonCheck()
         {
