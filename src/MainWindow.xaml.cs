@@ -2301,7 +2301,7 @@ namespace Meltazo
                 IsPageAnimating = false;
                 //The first function is end, start the second part 
                 Storyboard ZoomFadeStory = (Storyboard)this.Resources["ZoomFadeStoryboard"];
-                ZoomFadeStory.Begin((FrameworkElement)this);
+                ZoomFadeStory.Begin(this);
             }
         }
 
@@ -2578,8 +2578,7 @@ namespace Meltazo
             {
                 if (MB5MenuPageList[i] != null)
                 {
-                    MeltazoPage MB5Page = null;
-                    MB5Page = (MeltazoPage)GetMB5MenuPage((MB5MenuTabIndex)i, false);                    
+                    MeltazoPage MB5Page = (MeltazoPage)GetMB5MenuPage((MB5MenuTabIndex)i, false);                    
 
                     MB5Page.UpdateFeature(GrpID, AID, true);
                     // The visible tab is navigated again so that the updated page is shown.
@@ -2648,7 +2647,7 @@ namespace Meltazo
                 gridTransition.Background = new VisualBrush(MeltazoPageList[PrevPageID]);
 
                 Storyboard sb = (Storyboard)this.Resources["HideMainFrameStoryboard"];
-                sb.Begin((FrameworkElement)this);
+                sb.Begin(this);
             }
             else
                 MainFrame.Navigate(GetMeltazoPage(CurrentPageID, false));
@@ -3828,11 +3827,10 @@ namespace Meltazo
                 string Version = "0.0.0";
                 string DeviceName = "";
                 string SerialNumber = "";
-                string FWID = AFWID;
-                FWUpdateManager.SetFirmwareID(FWID);
+                FWUpdateManager.SetFirmwareID(AFWID);
                 if (FWUpdateManager.IsAutoCheckFirmwareUpdateNow())
                 {
-                    if (GetFirmwareVersion(FWID, ref Version, ref DeviceName, ref SerialNumber))
+                    if (GetFirmwareVersion(AFWID, ref Version, ref DeviceName, ref SerialNumber))
                     {
                         FWUpdateManager.SetDeviceName(DeviceName);
                         FWUpdateManager.SetSerialNumer(SerialNumber);
@@ -4441,7 +4439,7 @@ namespace Meltazo
         private void ButtonOption(object sender, RoutedEventArgs e)
         {
             (sender as Button).ContextMenu.IsEnabled = true;
-            (sender as Button).ContextMenu.PlacementTarget = (Button)(sender as Button);
+            (sender as Button).ContextMenu.PlacementTarget = (sender as Button);
             (sender as Button).ContextMenu.Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom;
             (sender as Button).ContextMenu.IsOpen = true;
             // The firmware menu is rebuilt each time it opens, so that only devices present now
@@ -4465,11 +4463,10 @@ namespace Meltazo
             string Version = "0.0.0";
             string DeviceName = "";
             string SerialNumber = "";
-            string FWID = AFWID;
-            if (GetFirmwareVersion(FWID, ref Version, ref DeviceName, ref SerialNumber))
+            if (GetFirmwareVersion(AFWID, ref Version, ref DeviceName, ref SerialNumber))
             {
                 MenuItem miFW = new MenuItem();
-                miFW.Tag = FWID;
+                miFW.Tag = AFWID;
                 miFW.Header = DeviceName;
                 miFW.Style = MeltazoUtil.GetResourceStyle("OptionComboBoxMenuItemStyle");
                 miFW.Click += new RoutedEventHandler(MB5BaseFWUpdate);
