@@ -548,7 +548,7 @@ namespace Meltazo
         /// <summary>
         /// Update motherboard audio controls
         /// </summary>
-        private void CheckAndSetXPlus_Obselete(bool bEnable, PromptType fPrompt)
+        private void CheckAndSetXPlus_Obsolete(bool bEnable, PromptType fPrompt)
         {
             //update motherboard audio controls
             //Only Ferrari families supported X-Plus mode
