@@ -548,7 +548,7 @@ namespace Meltazo
         /// <summary>
         /// Update motherboard audio controls
         /// </summary>
-        private void CheckAndSetXPlus_Obselete(bool bEnable, PromptType fPrompt)
+        private void CheckAndSetXPlus_Obsolete(bool bEnable, PromptType fPrompt)
         {
             //update motherboard audio controls
             //Only Ferrari families supported X-Plus mode
@@ -1209,7 +1209,7 @@ namespace Meltazo
             else if (CTAudLib.RecordingEndpointID != "")
                 CTAudLib.HardwareID = MalLgcyLib.GetHardwareID(CTAudLib.RecordingEndpointID);
             Util.PrintDebug("CTAudLib.HardwareID = " + CTAudLib.HardwareID);
-            string ARenderEndpointID = MalLgcyLib.GetCurrentEndpointGUID(CTAudLib.PlaybackEndpointID);
+            string RenderEndpointID = MalLgcyLib.GetCurrentEndpointGUID(CTAudLib.PlaybackEndpointID);
 
            
             // Update Product Title Logo
@@ -1726,7 +1726,7 @@ namespace Meltazo
                             }
                             if (!bSelected)
                             {
-                                //if the current page is in other main buttons, we bSelected the page, then try to avoit change the page after expand
+                                //if the current page is in other main buttons, we selected the page, then try to avoit change the page after expand
                                 for (i = 0; i < MeltazoMainButtonList.Count; i++)
                                 {
                                     if (MeltazoMainButtonList[i].FeaturesID == CurrentPageID)
@@ -2301,7 +2301,7 @@ namespace Meltazo
                 IsPageAnimating = false;
                 //The first function is end, start the second part 
                 Storyboard ZoomFadeStory = (Storyboard)this.Resources["ZoomFadeStoryboard"];
-                ZoomFadeStory.Begin((FrameworkElement)this);
+                ZoomFadeStory.Begin(this);
             }
         }
 
@@ -2578,8 +2578,7 @@ namespace Meltazo
             {
                 if (MB5MenuPageList[i] != null)
                 {
-                    MeltazoPage MB5Page = null;
-                    MB5Page = (MeltazoPage)GetMB5MenuPage((MB5MenuTabIndex)i, false);                    
+                    MeltazoPage MB5Page = (MeltazoPage)GetMB5MenuPage((MB5MenuTabIndex)i, false);                    
 
                     MB5Page.UpdateFeature(GrpID, AID, true);
                     // The visible tab is navigated again so that the updated page is shown.
@@ -2648,7 +2647,7 @@ namespace Meltazo
                 gridTransition.Background = new VisualBrush(MeltazoPageList[PrevPageID]);
 
                 Storyboard sb = (Storyboard)this.Resources["HideMainFrameStoryboard"];
-                sb.Begin((FrameworkElement)this);
+                sb.Begin(this);
             }
             else
                 MainFrame.Navigate(GetMeltazoPage(CurrentPageID, false));
@@ -3350,7 +3349,7 @@ namespace Meltazo
             {
                 // The previously active button is captured before state changes, so that its
                 // settings list can be collapsed.
-                CTProfileButton LastSponsorMainButton = GetSettingsSelectedMainButton();
+                CTProfileButton LastSettingsSelectedMainButton = GetSettingsSelectedMainButton();
                 if (CurrentMainButton != null)
                 {
                     CurrentMainButton.SettingsSelected = false;
@@ -3362,7 +3361,7 @@ namespace Meltazo
                     UnselectPageGroup(false, true, true);
                     AMainButton.CurrentSelected = true;
                     AMainButton.SettingsSelected = true;
-                    HideFeaturesListBox(LastSponsorMainButton);
+                    HideFeaturesListBox(LastSettingsSelectedMainButton);
                     if (AAnimatePage)
                         AnimateToMalcomPage(AMainButton.FeaturesID);
                     else
@@ -3395,7 +3394,7 @@ namespace Meltazo
         private void UnselectPageGroup(bool AMainButton, bool AFeatureListBox, bool ADeviceButton)
         {
             if (AMainButton)
-            {//Spkssettings and Mic settings two buttons forms a group and can be bSelected or unbSelected together
+            {//Spkssettings and Mic settings two buttons forms a group and can be selected or unselected together
                 if (btnSpkSettings.SettingsSelected)
                 {
                     btnSpkSettings.SettingsSelected = false;
@@ -3828,11 +3827,10 @@ namespace Meltazo
                 string Version = "0.0.0";
                 string DeviceName = "";
                 string SerialNumber = "";
-                string FWID = AFWID;
-                FWUpdateManager.SetFirmwareID(FWID);
+                FWUpdateManager.SetFirmwareID(AFWID);
                 if (FWUpdateManager.IsAutoCheckFirmwareUpdateNow())
                 {
-                    if (GetFirmwareVersion(FWID, ref Version, ref DeviceName, ref SerialNumber))
+                    if (GetFirmwareVersion(AFWID, ref Version, ref DeviceName, ref SerialNumber))
                     {
                         FWUpdateManager.SetDeviceName(DeviceName);
                         FWUpdateManager.SetSerialNumer(SerialNumber);
@@ -3906,7 +3904,7 @@ namespace Meltazo
 
         private void HideFeaturesListBox(CTProfileButton AMainButton)
         {
-            //If AMainButton means the last bSelected main button has been changed..
+            //If AMainButton means the last selected main button has been changed..
             if (AMainButton == CurrentMainButton)
                 return;
             if (AMainButton != null)
@@ -4360,7 +4358,7 @@ namespace Meltazo
         }
 
         /// <summary>
-        /// Update the radio button status (if the page tab is switched not by user clicking the radio button, such as double bSelected a device name
+        /// Update the radio button status (if the page tab is switched not by user clicking the radio button, such as double selected a device name
         /// </summary>
         private void UpdateRadioButtonCheck()
         {
@@ -4441,7 +4439,7 @@ namespace Meltazo
         private void ButtonOption(object sender, RoutedEventArgs e)
         {
             (sender as Button).ContextMenu.IsEnabled = true;
-            (sender as Button).ContextMenu.PlacementTarget = (Button)(sender as Button);
+            (sender as Button).ContextMenu.PlacementTarget = (sender as Button);
             (sender as Button).ContextMenu.Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom;
             (sender as Button).ContextMenu.IsOpen = true;
             // The firmware menu is rebuilt each time it opens, so that only devices present now
@@ -4465,11 +4463,10 @@ namespace Meltazo
             string Version = "0.0.0";
             string DeviceName = "";
             string SerialNumber = "";
-            string FWID = AFWID;
-            if (GetFirmwareVersion(FWID, ref Version, ref DeviceName, ref SerialNumber))
+            if (GetFirmwareVersion(AFWID, ref Version, ref DeviceName, ref SerialNumber))
             {
                 MenuItem miFW = new MenuItem();
-                miFW.Tag = FWID;
+                miFW.Tag = AFWID;
                 miFW.Header = DeviceName;
                 miFW.Style = MeltazoUtil.GetResourceStyle("OptionComboBoxMenuItemStyle");
                 miFW.Click += new RoutedEventHandler(MB5BaseFWUpdate);
