@@ -18,7 +18,7 @@ namespace Meltazo
 
 		private bool UpdateCallbackForTHXSurround = true;
 
-		private int _currentFWSavedProfileindex = (-1);
+		private int _currentFWSavedProfileIndex = (-1);
 
 		public FWSavedProfileObject CurrentFWSavedProfile
 		{
@@ -57,15 +57,15 @@ namespace Meltazo
 		{
 			get
 			{
-				return _currentFWSavedProfileindex;
+				return _currentFWSavedProfileIndex;
 			}
 
 			set
 			{
 				// Fires only on a real change, always without an immediate detail refresh.
-				if (_currentFWSavedProfileindex != value)
+				if (_currentFWSavedProfileIndex != value)
 				{
-					_currentFWSavedProfileindex = value;
+					_currentFWSavedProfileIndex = value;
 					CallMeltazoFWSavedProfileStatusChanged(MeltazoFWSavedProfileStatusID.ProfileSelectedChanged, false);
 				}
 			}
@@ -172,10 +172,6 @@ namespace Meltazo
 							AFWSavedProfile.IsFactoryDefault = ProfileInfo.IsDefault;
 							AFWSavedProfile.IsCustomizable = ProfileInfo.IsCustomizable;
 							AFWSavedProfile.IsAutoSave = ProfileInfo.IsAutoSave;
-							// This avatar-ID struct is filled but never passed anywhere. The
-							// avatar comes from the main and sub IDs below.
-							stProfileAvatarID AvatarID = new stProfileAvatarID();
-							AvatarID.index = (uint)i;
 							etProfileTypeID nProfileTypeID = etProfileTypeID.PROFILETYPEID_Device;
 							AFWSavedProfile.AvatarID = (int)MeltazoFWSavedProfileUtil.GetFWSavedProfileAvatarIDFromProfileIndex(nProfileTypeID, AFWSavedProfile.MainIndex, AFWSavedProfile.SubIndex);
 
@@ -204,20 +200,20 @@ namespace Meltazo
 		{
 			if (SndCoreObject != null)
 			{
-				VellaZa.stActiveProfile ActiveControl = new VellaZa.stActiveProfile();
-				if (SndCoreObject.GetActiveProfile(MeltazoControlID.ProfileActive, ref ActiveControl))
+				VellaZa.stActiveProfile ActiveProfile = new VellaZa.stActiveProfile();
+				if (SndCoreObject.GetActiveProfile(MeltazoControlID.ProfileActive, ref ActiveProfile))
 				{
 					// This writes the backing field directly, bypassing the property setter. The
 					// setter would fire ProfileSelectedChanged only on a change and always with
 					// false. Here the event fires once below with the caller's flag, even if the
 					// index is unchanged.
-					_currentFWSavedProfileindex = (int)ActiveControl.ProfileIndex;
+					_currentFWSavedProfileIndex = (int)ActiveProfile.ProfileIndex;
 				}
 				else
-					_currentFWSavedProfileindex = -1;
+					_currentFWSavedProfileIndex = -1;
 			}
 			else
-				_currentFWSavedProfileindex = -1;
+				_currentFWSavedProfileIndex = -1;
 
 			CallMeltazoFWSavedProfileStatusChanged(MeltazoFWSavedProfileStatusID.ProfileSelectedChanged, AUpdateProfileDetailNow);
 		}
@@ -234,18 +230,18 @@ namespace Meltazo
 			{
 				if (SndCoreObject != null)
 				{
-					VellaZa.stProfileInfo AControl = new VellaZa.stProfileInfo();
-					AControl.ProfileIndex = (uint)AProfileIndex;
-					if (SndCoreObject.GetProfileInfo(MeltazoControlID.ProfileInfo, ref AControl))
+					VellaZa.stProfileInfo ProfileInfo = new VellaZa.stProfileInfo();
+					ProfileInfo.ProfileIndex = (uint)AProfileIndex;
+					if (SndCoreObject.GetProfileInfo(MeltazoControlID.ProfileInfo, ref ProfileInfo))
 					{
-						FWSavedProfileList[AProfileIndex].ProfileIndex = AControl.ProfileIndex;
-						FWSavedProfileList[AProfileIndex].MainIndex = AControl.ProfileMainID;
-						FWSavedProfileList[AProfileIndex].SubIndex = AControl.ProfileSubID;
-						FWSavedProfileList[AProfileIndex].IsFactoryDefault = AControl.IsDefault;
-						FWSavedProfileList[AProfileIndex].IsCustomizable = AControl.IsCustomizable;
-						FWSavedProfileList[AProfileIndex].IsAutoSave = AControl.IsAutoSave;
+						FWSavedProfileList[AProfileIndex].ProfileIndex = ProfileInfo.ProfileIndex;
+						FWSavedProfileList[AProfileIndex].MainIndex = ProfileInfo.ProfileMainID;
+						FWSavedProfileList[AProfileIndex].SubIndex = ProfileInfo.ProfileSubID;
+						FWSavedProfileList[AProfileIndex].IsFactoryDefault = ProfileInfo.IsDefault;
+						FWSavedProfileList[AProfileIndex].IsCustomizable = ProfileInfo.IsCustomizable;
+						FWSavedProfileList[AProfileIndex].IsAutoSave = ProfileInfo.IsAutoSave;
 						etProfileTypeID nProfileTypeID = etProfileTypeID.PROFILETYPEID_Device;
-						FWSavedProfileList[AProfileIndex].AvatarID = (int)MeltazoFWSavedProfileUtil.GetFWSavedProfileAvatarIDFromProfileIndex(nProfileTypeID, AControl.ProfileMainID, AControl.ProfileSubID);
+						FWSavedProfileList[AProfileIndex].AvatarID = (int)MeltazoFWSavedProfileUtil.GetFWSavedProfileAvatarIDFromProfileIndex(nProfileTypeID, ProfileInfo.ProfileMainID, ProfileInfo.ProfileSubID);
 
 						CallMeltazoFWSavedProfileStatusChanged(MeltazoFWSavedProfileStatusID.ProfileInfoChanged, AUpdateProfileDetailNow);
 					}
@@ -257,7 +253,7 @@ namespace Meltazo
 		/// Marks a profile's cached effect details as stale. InitializeFWSavedProfile reloads them
 		/// on next use.
 		/// </summary>
-		private void ResetFWSavedProfileIndex(int AProfileIndex, bool AUpdateProfileDetailNow)
+		private void ResetFWSavedProfileDetail(int AProfileIndex, bool AUpdateProfileDetailNow)
 		{
 			if ((AProfileIndex >= 0) && (AProfileIndex < FWSavedProfileList.Count))
 			{
@@ -369,7 +365,7 @@ namespace Meltazo
 
 					case MeltazoControlID.ProfileDetail:
 					case MeltazoControlID.ProfileRestore:
-                        ResetFWSavedProfileIndex((int)AProfileIndex, AUpdateProfileDetailNow);
+                        ResetFWSavedProfileDetail((int)AProfileIndex, AUpdateProfileDetailNow);
 						break;
 
 					case MeltazoControlID.ProfileLoadComplete:
@@ -507,7 +503,7 @@ namespace Meltazo
 				// 0 means the user declined or the profile is not auto-save, so nothing happens. 2
 				// means restore and then load. Nothing in this method sets 1, so the load-only
 				// branch is never taken from here.
-				int RequestToSave = 0;
+				int RequestToRestore = 0;
 
 				if (AFWSavedProfile.IsAutoSave)
 				{
@@ -525,17 +521,17 @@ namespace Meltazo
 					// thread.
 					if (System.Windows.MessageBox.Show(strConfirmRestore, App.AppTitle, System.Windows.MessageBoxButton.OKCancel) == System.Windows.MessageBoxResult.OK)
 					{
-						RequestToSave = 2;
+						RequestToRestore = 2;
 					}
 				}
 
-				if (RequestToSave > 0)
+				if (RequestToRestore > 0)
 				{
-					if (RequestToSave == 1)
+					if (RequestToRestore == 1)
 					{
 						ret = SelectFWSavedProfile(AFWSavedProfile);
 					}
-					else if (RequestToSave == 2)
+					else if (RequestToRestore == 2)
 					{
 						// A single & rather than && means SelectFWSavedProfile runs even if the
 						// restore fails. The result is true only when both calls succeed.
@@ -556,10 +552,10 @@ namespace Meltazo
 			{
 				if (SndCoreObject.ValidateParamInfo(MeltazoControlID.SBXMasterOnOff))
 				{
-					bool nValue;
-					if (SndCoreObject.GetParamBool(MeltazoControlID.SBXMasterOnOff, out nValue))
+					bool bValue;
+					if (SndCoreObject.GetParamBool(MeltazoControlID.SBXMasterOnOff, out bValue))
 					{
-						ret = nValue;
+						ret = bValue;
 					}
 				}
 			}
@@ -578,7 +574,7 @@ namespace Meltazo
 		/// ("Invalid") are skipped. Returns false when there is no active profile or it cannot be
 		/// initialized.
 		/// </summary>
-		public bool IfCurrentProfileModified()
+		public bool IsCurrentProfileModified()
 		{
 			FWSavedProfileObject AFWSavedProfile = CurrentFWSavedProfile;
 			if (InitializeFWSavedProfile(AFWSavedProfile))
