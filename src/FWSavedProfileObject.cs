@@ -75,13 +75,13 @@ namespace Meltazo
         {
             switch (AParamDetail.ParamType)
             {
-                case 1:
+                case (uint)etCTSC_SDK_PARAMTYPE.CTSC_SDK_PARAMTYPE_Bool:
                     return ConvertBytesToInt(AParamDetail.ParamValue).ToString();
 
-                case 2:
+                case (uint)etCTSC_SDK_PARAMTYPE.CTSC_SDK_PARAMTYPE_UInt:
                     return ConvertBytesToInt(AParamDetail.ParamValue).ToString();
 
-                case 0:
+                case (uint)etCTSC_SDK_PARAMTYPE.CTSC_SDK_PARAMTYPE_Float:
                     return ConvertBytesToFloat(AParamDetail.ParamValue).ToString(CultureInfo.InvariantCulture);
 
                 default:
