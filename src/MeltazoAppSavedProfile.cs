@@ -2303,7 +2303,7 @@ namespace Meltazo
         }
 
         /// <summary>
-        /// The stored value is a fraction of the span from normal to max. For example, with normal
+        /// The stored value is a fraction of the span from min to max. For example, with min
         /// 0, max 100 and a stored value 0.25, the device gets 25. Nothing is written if the range
         /// cannot be read.
         /// </summary>
@@ -2314,13 +2314,13 @@ namespace Meltazo
                 string strVal = (string)AHashList[AID];
                 // Fraction.
                 float fVal = Util.ConvertStringToFloat(strVal);
-                double MinValue, NormalValue, MaxValue, StepSize;
-                UInt32 nUnits;
+                double CurValue, MinValue, MaxValue, StepSize;
+                UInt32 nParamType;
                 // Needs the range.
-                if (MalCtrl.GetParamInfoRange(AID, out MinValue, out NormalValue, out MaxValue, out StepSize, out nUnits))
+                if (MalCtrl.GetParamInfoRange(AID, out CurValue, out MinValue, out MaxValue, out StepSize, out nParamType))
                 {
                     // The value is scaled by the range.
-                    MalCtrl.SetParamFloat(AID, fVal * (float)(MaxValue - NormalValue));
+                    MalCtrl.SetParamFloat(AID, fVal * (float)(MaxValue - MinValue));
                 }
             }
         }
@@ -2521,13 +2521,13 @@ namespace Meltazo
             // Live value.
             if (MalCtrl.GetParamFloat(AID, out value))
             {
-                double MinValue, NormalValue, MaxValue, StepSize;
-                UInt32 nUnits;
+                double CurValue, MinValue, MaxValue, StepSize;
+                UInt32 nParamType;
                 // Needs the range.
-                if (MalCtrl.GetParamInfoRange(AID, out MinValue, out NormalValue, out MaxValue, out StepSize, out nUnits))
+                if (MalCtrl.GetParamInfoRange(AID, out CurValue, out MinValue, out MaxValue, out StepSize, out nParamType))
                 {
-                    // Divides by the normal-to-max span.
-                    AValue = value / (float)(MaxValue - NormalValue);
+                    // Divides by the min-to-max span.
+                    AValue = value / (float)(MaxValue - MinValue);
                     return true;
                 }
             }
@@ -3000,14 +3000,14 @@ namespace Meltazo
             {
                 string strVal = (string)AHashList[AID];
                 float ScaleValue = Util.ConvertStringToFloat(strVal);
-                double MinValue, NormalValue, MaxValue, StepSize;
-                UInt32 nUnits;
+                double CurValue, MinValue, MaxValue, StepSize;
+                UInt32 nParamType;
 
                 // Needs the range.
-                if (MalCtrl.GetParamInfoRange(AID, out MinValue, out NormalValue, out MaxValue, out StepSize, out nUnits))
+                if (MalCtrl.GetParamInfoRange(AID, out CurValue, out MinValue, out MaxValue, out StepSize, out nParamType))
                 {
-                    // Fraction times the normal-to-max span.
-                    fVal = ScaleValue * (float)(MaxValue - NormalValue);
+                    // Fraction times the min-to-max span.
+                    fVal = ScaleValue * (float)(MaxValue - MinValue);
                 }
                 // Added even without a range.
                 ret = AddMiscellaneousSingleCommandToList(AID, fVal, ref AMiscellaneousCommandList);
