@@ -405,7 +405,7 @@ namespace Meltazo
                     // Raw text comparison.
                     if ((string)AHashList[AID] != strVal)
                     {
-                        Util.PrintDebug("Profile settings mismatch: " + AID + " P: " + (string)AHashList[AID] + " C: " + strVal);
+                        Util.PrintDebug("Profile settings mismatch: " + AID + " P: " + AHashList[AID] + " C: " + strVal);
                         return true;
                     }
                 }
@@ -434,21 +434,21 @@ namespace Meltazo
             {
                 // Firmware value as text.
                 string strVal = ConvertParamDetailToString(AParamDetail);
-                string strDisplayPost = (string)AHashList[AID];
+                string strSavedVal = (string)AHashList[AID];
                 // Only the exact lower-case forms match here. "True" from a file would fall
                 // through to the text comparison and report a mismatch.
-                if (strDisplayPost == "true" && strVal == "1")
+                if (strSavedVal == "true" && strVal == "1")
                 {
                     return false;
                 }
-                else if (strDisplayPost == "false" && strVal == "0")
+                else if (strSavedVal == "false" && strVal == "0")
                 {
                     return false;
                 }
                 else if ((string)AHashList[AID] != strVal)
                 {
                     // Debug trace.
-                    Util.PrintDebug("FW Profile settings mismatch: " + AID + " P: " + (string)AHashList[AID] + " C: " + strVal);
+                    Util.PrintDebug("FW Profile settings mismatch: " + AID + " P: " + AHashList[AID] + " C: " + strVal);
                     return true;
                 }
             }
@@ -2238,7 +2238,7 @@ namespace Meltazo
         bool StringToBool(string AValue)
         {
             // Case-insensitive.
-            return Convert.ToBoolean(AValue.ToLower() == "true");
+            return (AValue.ToLower() == "true");
         }
 
         /// <summary>
