@@ -21,6 +21,6 @@ namespace Meltazo
         /// S_OK when the key is registered with Windows, S_FALSE when it is not (no key, or its
         /// endpoint is not the current one), E_FAIL when another program holds the key.
         /// </summary>
-        public uint IsRegistered = (uint)MalConst.S_FALSE;
+        public uint IsRegistered = MalConst.S_FALSE;
     }
 }
