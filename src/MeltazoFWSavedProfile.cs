@@ -155,7 +155,6 @@ namespace Meltazo
 				UInt32 nCount = 0;
 				if (SndCoreObject.GetParamInt(MeltazoControlID.ProfileNum, out nCount))
 				{
-					bool bValidateProfileAvatarID = SndCoreObject.ValidateParamInfo(MeltazoControlID.ProfileAvatarID);
 					// A profile whose info query fails keeps its place with an empty entry, so
 					// that list positions match device ProfileIndex values, which other methods
 					// treat as one.
@@ -298,16 +297,16 @@ namespace Meltazo
 					AFWSavedProfile.EffectItemList.Clear();
 					if (SndCoreObject != null)
 					{
-						List<VellaZa.stEffectsParamDetail> List = new List<VellaZa.stEffectsParamDetail>();
-						SndCoreObject.GetProfileEffectList(MeltazoControlID.ProfileDetail, AFWSavedProfile.ProfileIndex, List);
+						List<VellaZa.stEffectsParamDetail> EffectList = new List<VellaZa.stEffectsParamDetail>();
+						SndCoreObject.GetProfileEffectList(MeltazoControlID.ProfileDetail, AFWSavedProfile.ProfileIndex, EffectList);
 
-						for (int i = 0; i < List.Count; i++)
+						for (int i = 0; i < EffectList.Count; i++)
 						{
-							MeltazoControlID AID = MeltazoUtil.GetEffectMeltazoID(List[i].ProfileEffectID, List[i].ProfileEffectParamID);
+							MeltazoControlID AID = MeltazoUtil.GetEffectMeltazoID(EffectList[i].ProfileEffectID, EffectList[i].ProfileEffectParamID);
 							// Effects with no matching control ID are dropped, so the modification
 							// check ignores them.
 							if (AID != MeltazoControlID.Invalid)
-								AFWSavedProfile.AddFWSavedProfileEffect(AID, List[i]);
+								AFWSavedProfile.AddFWSavedProfileEffect(AID, EffectList[i]);
 						}
 					}
 				}
