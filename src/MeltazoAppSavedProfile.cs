@@ -912,14 +912,14 @@ namespace Meltazo
                     {
                         string strTitle = "";
                         string strAvatarFile = "";
-                        Hashtable strXmlList = new Hashtable();
+                        Hashtable XmlList = new Hashtable();
                         // Validated per file.
-                        if( CheckValidProfileXML(strProfilelist[i], strXmlList, AFactory, false, ref strTitle, ref strAvatarFile) )
+                        if( CheckValidProfileXML(strProfilelist[i], XmlList, AFactory, false, ref strTitle, ref strAvatarFile) )
                         {
                             MeltazoAppSavedProfileInfo item;
                             item.ProfileFileName = strProfilelist[i];
                             item.DisplayName = strTitle;
-                            item.ContentXMLList = strXmlList;
+                            item.ContentXMLList = XmlList;
                             item.AvatarFileName = strAvatarFile;
                             // The folder decides the type.
                             if (AFactory)
@@ -1200,9 +1200,9 @@ namespace Meltazo
 
             if (AStrProfileFileName != "")
             {
-                Hashtable strXmlList = new Hashtable();
+                Hashtable XmlList = new Hashtable();
                 // A fresh table, so MalXMLList is unaffected.
-                if (LoadProfileFromXML(AStrProfileFileName, strXmlList, false, false, true))
+                if (LoadProfileFromXML(AStrProfileFileName, XmlList, false, false, true))
                 {
                     // Suppresses callback resets.
                     HasModified = true;
@@ -1211,10 +1211,10 @@ namespace Meltazo
                     UInt32 ProfileMainID = 127;
                     UInt32 ProfileSubID = 0;
                     // Files without a profile_id get the default main ID 127 and sub ID 0.
-                    GetProfileCategoryID(strXmlList, ref ProfileMainID, ref ProfileSubID);
+                    GetProfileCategoryID(XmlList, ref ProfileMainID, ref ProfileSubID);
                     List<stMiscellaneousSingleCommand> AMiscellaneousCommandList = new List<stMiscellaneousSingleCommand>();
                     // Builds the firmware command list.
-                    PrepareMeltazoSettings_MiscellaneousCommand(strXmlList, ref AMiscellaneousCommandList);
+                    PrepareMeltazoSettings_MiscellaneousCommand(XmlList, ref AMiscellaneousCommandList);
                     // Settings are sent before the category info.
                     bSave = MalCtrl.SaveProfileDetailToFirmware(ASlotIndex, ref AMiscellaneousCommandList);
                     Util.PrintDebug("SaveProfileDetailToFirmware()");
@@ -1260,11 +1260,11 @@ namespace Meltazo
                 String strFileName = MeltazoAppSavedProfileList[i].ProfileFileName;
                 if (strFileName != "")
                 {
-                    Hashtable strXmlList = new Hashtable();
-                    if (LoadProfileFromXML(strFileName, strXmlList, false, false, true))
+                    Hashtable XmlList = new Hashtable();
+                    if (LoadProfileFromXML(strFileName, XmlList, false, false, true))
                     {
                         // Reads the file's category.
-                        GetProfileCategoryID(strXmlList, ref ListMainID, ref ListSubID);
+                        GetProfileCategoryID(XmlList, ref ListMainID, ref ListSubID);
                     }
                 }
                 // A 0/0 fallback is possible on load failure.
@@ -1303,20 +1303,20 @@ namespace Meltazo
             string strName = "";
             for (int i = 0; i < MeltazoAppSavedProfileList.Count; i++)
             {
-                Hashtable strHashList = MeltazoAppSavedProfileList[i].ContentXMLList;
-                if (strHashList != null)
+                Hashtable HashList = MeltazoAppSavedProfileList[i].ContentXMLList;
+                if (HashList != null)
                 {
                     uint ListMainID = 0;
                     uint ListSubID = 0;
 
-                    GetProfileCategoryID(strHashList, ref ListMainID, ref ListSubID);
+                    GetProfileCategoryID(HashList, ref ListMainID, ref ListSubID);
                     // 127 means no category.
                     if (ListMainID != 127)
                     {
                         if (ListMainID == AMainIndex && ListSubID == ASubIndex)
                         {
                             // The name comes from the category table or the file.
-                            strName = GetProfileName(strHashList);
+                            strName = GetProfileName(HashList);
                             break;
                         }
                     }
