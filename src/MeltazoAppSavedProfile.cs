@@ -405,7 +405,7 @@ namespace Meltazo
                     // Raw text comparison.
                     if ((string)AHashList[AID] != strVal)
                     {
-                        Util.PrintDebug("Profile settings mismatch: " + AID + " P: " + (string)AHashList[AID] + " C: " + strVal);
+                        Util.PrintDebug("Profile settings mismatch: " + AID + " P: " + AHashList[AID] + " C: " + strVal);
                         return true;
                     }
                 }
@@ -434,21 +434,21 @@ namespace Meltazo
             {
                 // Firmware value as text.
                 string strVal = ConvertParamDetailToString(AParamDetail);
-                string strDisplayPost = (string)AHashList[AID];
+                string strSavedVal = (string)AHashList[AID];
                 // Only the exact lower-case forms match here. "True" from a file would fall
                 // through to the text comparison and report a mismatch.
-                if (strDisplayPost == "true" && strVal == "1")
+                if (strSavedVal == "true" && strVal == "1")
                 {
                     return false;
                 }
-                else if (strDisplayPost == "false" && strVal == "0")
+                else if (strSavedVal == "false" && strVal == "0")
                 {
                     return false;
                 }
                 else if ((string)AHashList[AID] != strVal)
                 {
                     // Debug trace.
-                    Util.PrintDebug("FW Profile settings mismatch: " + AID + " P: " + (string)AHashList[AID] + " C: " + strVal);
+                    Util.PrintDebug("FW Profile settings mismatch: " + AID + " P: " + AHashList[AID] + " C: " + strVal);
                     return true;
                 }
             }
@@ -912,14 +912,14 @@ namespace Meltazo
                     {
                         string strTitle = "";
                         string strAvatarFile = "";
-                        Hashtable strXmlList = new Hashtable();
+                        Hashtable XmlList = new Hashtable();
                         // Validated per file.
-                        if( CheckValidProfileXML(strProfilelist[i], strXmlList, AFactory, false, ref strTitle, ref strAvatarFile) )
+                        if( CheckValidProfileXML(strProfilelist[i], XmlList, AFactory, false, ref strTitle, ref strAvatarFile) )
                         {
                             MeltazoAppSavedProfileInfo item;
                             item.ProfileFileName = strProfilelist[i];
                             item.DisplayName = strTitle;
-                            item.ContentXMLList = strXmlList;
+                            item.ContentXMLList = XmlList;
                             item.AvatarFileName = strAvatarFile;
                             // The folder decides the type.
                             if (AFactory)
@@ -1200,9 +1200,9 @@ namespace Meltazo
 
             if (AStrProfileFileName != "")
             {
-                Hashtable strXmlList = new Hashtable();
+                Hashtable XmlList = new Hashtable();
                 // A fresh table, so MalXMLList is unaffected.
-                if (LoadProfileFromXML(AStrProfileFileName, strXmlList, false, false, true))
+                if (LoadProfileFromXML(AStrProfileFileName, XmlList, false, false, true))
                 {
                     // Suppresses callback resets.
                     HasModified = true;
@@ -1211,10 +1211,10 @@ namespace Meltazo
                     UInt32 ProfileMainID = 127;
                     UInt32 ProfileSubID = 0;
                     // Files without a profile_id get the default main ID 127 and sub ID 0.
-                    GetProfileCategoryID(strXmlList, ref ProfileMainID, ref ProfileSubID);
+                    GetProfileCategoryID(XmlList, ref ProfileMainID, ref ProfileSubID);
                     List<stMiscellaneousSingleCommand> AMiscellaneousCommandList = new List<stMiscellaneousSingleCommand>();
                     // Builds the firmware command list.
-                    PrepareMeltazoSettings_MiscellaneousCommand(strXmlList, ref AMiscellaneousCommandList);
+                    PrepareMeltazoSettings_MiscellaneousCommand(XmlList, ref AMiscellaneousCommandList);
                     // Settings are sent before the category info.
                     bSave = MalCtrl.SaveProfileDetailToFirmware(ASlotIndex, ref AMiscellaneousCommandList);
                     Util.PrintDebug("SaveProfileDetailToFirmware()");
@@ -1260,11 +1260,11 @@ namespace Meltazo
                 String strFileName = MeltazoAppSavedProfileList[i].ProfileFileName;
                 if (strFileName != "")
                 {
-                    Hashtable strXmlList = new Hashtable();
-                    if (LoadProfileFromXML(strFileName, strXmlList, false, false, true))
+                    Hashtable XmlList = new Hashtable();
+                    if (LoadProfileFromXML(strFileName, XmlList, false, false, true))
                     {
                         // Reads the file's category.
-                        GetProfileCategoryID(strXmlList, ref ListMainID, ref ListSubID);
+                        GetProfileCategoryID(XmlList, ref ListMainID, ref ListSubID);
                     }
                 }
                 // A 0/0 fallback is possible on load failure.
@@ -1303,20 +1303,20 @@ namespace Meltazo
             string strName = "";
             for (int i = 0; i < MeltazoAppSavedProfileList.Count; i++)
             {
-                Hashtable strHashList = MeltazoAppSavedProfileList[i].ContentXMLList;
-                if (strHashList != null)
+                Hashtable HashList = MeltazoAppSavedProfileList[i].ContentXMLList;
+                if (HashList != null)
                 {
                     uint ListMainID = 0;
                     uint ListSubID = 0;
 
-                    GetProfileCategoryID(strHashList, ref ListMainID, ref ListSubID);
+                    GetProfileCategoryID(HashList, ref ListMainID, ref ListSubID);
                     // 127 means no category.
                     if (ListMainID != 127)
                     {
                         if (ListMainID == AMainIndex && ListSubID == ASubIndex)
                         {
                             // The name comes from the category table or the file.
-                            strName = GetProfileName(strHashList);
+                            strName = GetProfileName(HashList);
                             break;
                         }
                     }
@@ -2238,7 +2238,7 @@ namespace Meltazo
         bool StringToBool(string AValue)
         {
             // Case-insensitive.
-            return Convert.ToBoolean(AValue.ToLower() == "true");
+            return (AValue.ToLower() == "true");
         }
 
         /// <summary>
@@ -2303,7 +2303,7 @@ namespace Meltazo
         }
 
         /// <summary>
-        /// The stored value is a fraction of the span from normal to max. For example, with normal
+        /// The stored value is a fraction of the span from min to max. For example, with min
         /// 0, max 100 and a stored value 0.25, the device gets 25. Nothing is written if the range
         /// cannot be read.
         /// </summary>
@@ -2314,13 +2314,13 @@ namespace Meltazo
                 string strVal = (string)AHashList[AID];
                 // Fraction.
                 float fVal = Util.ConvertStringToFloat(strVal);
-                double MinValue, NormalValue, MaxValue, StepSize;
-                UInt32 nUnits;
+                double CurValue, MinValue, MaxValue, StepSize;
+                UInt32 nParamType;
                 // Needs the range.
-                if (MalCtrl.GetParamInfoRange(AID, out MinValue, out NormalValue, out MaxValue, out StepSize, out nUnits))
+                if (MalCtrl.GetParamInfoRange(AID, out CurValue, out MinValue, out MaxValue, out StepSize, out nParamType))
                 {
                     // The value is scaled by the range.
-                    MalCtrl.SetParamFloat(AID, fVal * (float)(MaxValue - NormalValue));
+                    MalCtrl.SetParamFloat(AID, fVal * (float)(MaxValue - MinValue));
                 }
             }
         }
@@ -2521,13 +2521,13 @@ namespace Meltazo
             // Live value.
             if (MalCtrl.GetParamFloat(AID, out value))
             {
-                double MinValue, NormalValue, MaxValue, StepSize;
-                UInt32 nUnits;
+                double CurValue, MinValue, MaxValue, StepSize;
+                UInt32 nParamType;
                 // Needs the range.
-                if (MalCtrl.GetParamInfoRange(AID, out MinValue, out NormalValue, out MaxValue, out StepSize, out nUnits))
+                if (MalCtrl.GetParamInfoRange(AID, out CurValue, out MinValue, out MaxValue, out StepSize, out nParamType))
                 {
-                    // Divides by the normal-to-max span.
-                    AValue = value / (float)(MaxValue - NormalValue);
+                    // Divides by the min-to-max span.
+                    AValue = value / (float)(MaxValue - MinValue);
                     return true;
                 }
             }
@@ -3000,14 +3000,14 @@ namespace Meltazo
             {
                 string strVal = (string)AHashList[AID];
                 float ScaleValue = Util.ConvertStringToFloat(strVal);
-                double MinValue, NormalValue, MaxValue, StepSize;
-                UInt32 nUnits;
+                double CurValue, MinValue, MaxValue, StepSize;
+                UInt32 nParamType;
 
                 // Needs the range.
-                if (MalCtrl.GetParamInfoRange(AID, out MinValue, out NormalValue, out MaxValue, out StepSize, out nUnits))
+                if (MalCtrl.GetParamInfoRange(AID, out CurValue, out MinValue, out MaxValue, out StepSize, out nParamType))
                 {
-                    // Fraction times the normal-to-max span.
-                    fVal = ScaleValue * (float)(MaxValue - NormalValue);
+                    // Fraction times the min-to-max span.
+                    fVal = ScaleValue * (float)(MaxValue - MinValue);
                 }
                 // Added even without a range.
                 ret = AddMiscellaneousSingleCommandToList(AID, fVal, ref AMiscellaneousCommandList);
