@@ -26,7 +26,7 @@ namespace Meltazo
                 MeltazoControlID.MicVoiceFXEnumPreset, MeltazoControlID.MicVoiceFXSavePreset, MeltazoControlID.MicVoiceFXRemovePreset,
                 ParamIDs, NumStandardPresets);
             SetControls(VoiceFXMenuMain, btnVoiceFXEnable, gridVoiceFXPreset, cboxVoiceFXPreset, btnVoiceFXRemovePreset, gridVoiceFXParams,
-                new CTSlider[] { sldrVoiceFXPitch, sldrVoiceFXFormats, sldrVoiceFXF1, sldrVoiceFXF2, sldrVoiceFXF3,
+                new CTSlider[] { sldrVoiceFXPitch, sldrVoiceFXFormants, sldrVoiceFXF1, sldrVoiceFXF2, sldrVoiceFXF3,
                     sldrVoiceFXQuiver, sldrVoiceFXModulation, sldrVoiceFXVariability });
         }
 
