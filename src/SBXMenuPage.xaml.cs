@@ -340,7 +340,7 @@ namespace Meltazo
 
         private void UpdateSurroundValue(MeltazoControlID AID)
         {
-            double valueSourround;
+            double valueSurround;
             // Only THXSurroundValue is handled. THXSimpleSurroundValue reaches this method from
             // UpdateFeature but changes nothing.
             int csldrvalue;
@@ -348,12 +348,12 @@ namespace Meltazo
             {
                 case MeltazoControlID.THXSurroundValue:
                     {
-                        if (MalCtrl.GetParamDouble(MeltazoControlID.THXSurroundValue, out valueSourround))
+                        if (MalCtrl.GetParamDouble(MeltazoControlID.THXSurroundValue, out valueSurround))
                         {
                             // Device values are fractions and the dial shows integer percent, so
                             // 0.347 becomes 35. csldrSurround_ValueChanged divides by 100 on the
                             // way back.
-                            csldrvalue = (int)Math.Round(valueSourround * 100);
+                            csldrvalue = (int)Math.Round(valueSurround * 100);
                             this.csldrSurround.Value = csldrvalue;
                             EffectWindow.SetSurroundLevel(csldrvalue);
                         }
@@ -495,13 +495,13 @@ namespace Meltazo
                     // Normal.
                     switch (pMode)
                     {
-                        case 1:
+                        case (uint)THX_DynamX_SVM_MODE.THX_DynamX_SVM_MODE_LOUD:
                             this.rbtnTHXSVLoud.IsChecked = true;
                             break;
-                        case 2:
+                        case (uint)THX_DynamX_SVM_MODE.THX_DynamX_SVM_MODE_NIGHT:
                             this.rbtnTHXSVNight.IsChecked = true;
                             break;
-                        case 0:
+                        case (uint)THX_DynamX_SVM_MODE.THX_DynamX_SVM_MODE_NORMAL:
                             this.rbtnTHXSVNormal.IsChecked = true;
                             break;
                         default:
@@ -530,7 +530,7 @@ namespace Meltazo
         {
             // The toggle alternates on the Playing field, which nothing in this page ever sets, so
             // every click asks to play.
-            PlayVideo(Playing ? false : true);
+            PlayVideo(!Playing);
         }
 
         private void btnVideoPlayStop_MouseEnter(object sender, MouseEventArgs e)
@@ -1015,7 +1015,7 @@ namespace Meltazo
                     EffectWindow.SetXbassLevel(csldrBass.Value);
                 }
                 else
-                    EffectWindow.SetXbassLevel((int)csldrBass.Value / 100);
+                    EffectWindow.SetXbassLevel(csldrBass.Value / 100);
             }
         }
 
@@ -1068,11 +1068,11 @@ namespace Meltazo
             // MainFontDisableBrush when disabled.
             if ((sender as TextBlock).IsEnabled)
             {
-                (sender as TextBlock).Foreground = (SolidColorBrush)MeltazoUtil.GetResourceSolidColorBrush("MainFontBrush");
+                (sender as TextBlock).Foreground = MeltazoUtil.GetResourceSolidColorBrush("MainFontBrush");
             }
             else
             {
-                (sender as TextBlock).Foreground = (SolidColorBrush)MeltazoUtil.GetResourceSolidColorBrush("MainFontDisableBrush");
+                (sender as TextBlock).Foreground = MeltazoUtil.GetResourceSolidColorBrush("MainFontDisableBrush");
             }
         }
 
