@@ -331,10 +331,10 @@ namespace Meltazo
             if (this.gridTHXSurround.Visibility == System.Windows.Visibility.Visible)
             {
                 MeltazoUtil.UpdateCheckboxValue(MeltazoControlID.THXSurroundEnable, ckboxTHXSurround);
-                csldrSurround.IsEnabled = ckboxTHXSurround.IsChecked.GetValueOrDefault() && ckboxTHXSurround.IsChecked.HasValue;
-                csldrSurround.tblkValue.Foreground = ckboxTHXSurround.IsChecked.GetValueOrDefault() && ckboxTHXSurround.IsChecked.HasValue ? MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundBrush") : MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundDisableBrush");
+                csldrSurround.IsEnabled = ckboxTHXSurround.IsChecked == true;
+                csldrSurround.tblkValue.Foreground = ckboxTHXSurround.IsChecked == true ? MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundBrush") : MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundDisableBrush");
                 txtTHXSurround.Foreground = csldrSurround.tblkValue.Foreground;
-                imgSurroundBkg.IsEnabled = ckboxTHXSurround.IsChecked.GetValueOrDefault() && ckboxTHXSurround.IsChecked.HasValue;
+                imgSurroundBkg.IsEnabled = ckboxTHXSurround.IsChecked == true;
             }
         }
 
@@ -369,10 +369,10 @@ namespace Meltazo
             if (this.gridTHXCrystalizer.Visibility == System.Windows.Visibility.Visible)
             {
                 MeltazoUtil.UpdateCheckboxValue(MeltazoControlID.THXCrystalEnable, ckboxTHXCrystallizer);
-                csldrCrystallizer.IsEnabled = ckboxTHXCrystallizer.IsChecked.GetValueOrDefault() && ckboxTHXCrystallizer.IsChecked.HasValue;
-                csldrCrystallizer.tblkValue.Foreground = ckboxTHXCrystallizer.IsChecked.GetValueOrDefault() && ckboxTHXCrystallizer.IsChecked.HasValue ? MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundBrush") : MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundDisableBrush");
+                csldrCrystallizer.IsEnabled = ckboxTHXCrystallizer.IsChecked == true;
+                csldrCrystallizer.tblkValue.Foreground = ckboxTHXCrystallizer.IsChecked == true ? MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundBrush") : MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundDisableBrush");
                 txtTHXCrystallizer.Foreground = csldrCrystallizer.tblkValue.Foreground;
-                imgCrystalizerBkg.IsEnabled = ckboxTHXCrystallizer.IsChecked.GetValueOrDefault() && ckboxTHXCrystallizer.IsChecked.HasValue;
+                imgCrystalizerBkg.IsEnabled = ckboxTHXCrystallizer.IsChecked == true;
 
                 double dcrystalizer;
                 int csldrvalue;
@@ -393,10 +393,10 @@ namespace Meltazo
             if (this.gridTHXBass.Visibility == System.Windows.Visibility.Visible)
             {
                 MeltazoUtil.UpdateCheckboxValue(MeltazoControlID.THXBassEnable, ckboxTHXBass);
-                csldrBass.IsEnabled = ckboxTHXBass.IsChecked.GetValueOrDefault() && ckboxTHXBass.IsChecked.HasValue;
-                csldrBass.tblkValue.Foreground = ckboxTHXBass.IsChecked.GetValueOrDefault() && ckboxTHXBass.IsChecked.HasValue ? MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundBrush") : MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundDisableBrush");
+                csldrBass.IsEnabled = ckboxTHXBass.IsChecked == true;
+                csldrBass.tblkValue.Foreground = ckboxTHXBass.IsChecked == true ? MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundBrush") : MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundDisableBrush");
                 txtTHXBass.Foreground = csldrBass.tblkValue.Foreground;
-                imgBassBkg.IsEnabled = ckboxTHXBass.IsChecked.GetValueOrDefault() && ckboxTHXBass.IsChecked.HasValue;
+                imgBassBkg.IsEnabled = ckboxTHXBass.IsChecked == true;
 
                 double dBass;
                 int csldrvalue;
@@ -427,7 +427,7 @@ namespace Meltazo
                     if (sldrTHXBassFreq.Visibility == System.Windows.Visibility.Visible)
                     {
                         sldrTHXBassFreq.Value = dBass;
-                        sldrTHXBassFreq.IsEnabled = ckboxTHXBass.IsChecked.GetValueOrDefault() && ckboxTHXBass.IsChecked.HasValue;
+                        sldrTHXBassFreq.IsEnabled = ckboxTHXBass.IsChecked == true;
                     }
                 }
                 else
@@ -450,10 +450,10 @@ namespace Meltazo
             if (this.ckboxTHXDialogPlus.Visibility == System.Windows.Visibility.Visible)
             {
                 MeltazoUtil.UpdateCheckboxValue(MeltazoControlID.THXDlgPlusEnable, ckboxTHXDialogPlus);
-                csldrDialogPlus.IsEnabled = ckboxTHXDialogPlus.IsChecked.GetValueOrDefault() && ckboxTHXDialogPlus.IsChecked.HasValue;
-                csldrDialogPlus.tblkValue.Foreground = ckboxTHXDialogPlus.IsChecked.GetValueOrDefault() && ckboxTHXDialogPlus.IsChecked.HasValue ? MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundBrush") : MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundDisableBrush");
+                csldrDialogPlus.IsEnabled = ckboxTHXDialogPlus.IsChecked == true;
+                csldrDialogPlus.tblkValue.Foreground = ckboxTHXDialogPlus.IsChecked == true ? MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundBrush") : MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundDisableBrush");
                 txtTHXDialogPlus.Foreground = csldrDialogPlus.tblkValue.Foreground;
-                imgDlgPlusBkg.IsEnabled = ckboxTHXDialogPlus.IsChecked.GetValueOrDefault() && ckboxTHXDialogPlus.IsChecked.HasValue;
+                imgDlgPlusBkg.IsEnabled = ckboxTHXDialogPlus.IsChecked == true;
 
                 double dDialogPlus;
                 int csldrvalue;
@@ -508,14 +508,14 @@ namespace Meltazo
                             this.rbtnTHXSVNormal.IsChecked = true;
                             break;
                     }
-                    gridTHXSVMode.IsEnabled = ckboxTHXSmartVolume.IsChecked.GetValueOrDefault() && ckboxTHXSmartVolume.IsChecked.HasValue;
-                    rbtnTHXSVNormal.IsEnabled = ckboxTHXSmartVolume.IsChecked.GetValueOrDefault() && ckboxTHXSmartVolume.IsChecked.HasValue;
-                    rbtnTHXSVLoud.IsEnabled = ckboxTHXSmartVolume.IsChecked.GetValueOrDefault() && ckboxTHXSmartVolume.IsChecked.HasValue;
-                    rbtnTHXSVNight.IsEnabled = ckboxTHXSmartVolume.IsChecked.GetValueOrDefault() && ckboxTHXSmartVolume.IsChecked.HasValue;
-                    csldrSmartVolume.IsEnabled = ckboxTHXSmartVolume.IsChecked.GetValueOrDefault() && ckboxTHXSmartVolume.IsChecked.HasValue && (pMode == (uint)THX_DynamX_SVM_MODE.THX_DynamX_SVM_MODE_NORMAL);
-                    csldrSmartVolume.tblkValue.Foreground = ckboxTHXSmartVolume.IsChecked.GetValueOrDefault() && ckboxTHXSmartVolume.IsChecked.HasValue ? MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundBrush") : MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundDisableBrush");
+                    gridTHXSVMode.IsEnabled = ckboxTHXSmartVolume.IsChecked == true;
+                    rbtnTHXSVNormal.IsEnabled = ckboxTHXSmartVolume.IsChecked == true;
+                    rbtnTHXSVLoud.IsEnabled = ckboxTHXSmartVolume.IsChecked == true;
+                    rbtnTHXSVNight.IsEnabled = ckboxTHXSmartVolume.IsChecked == true;
+                    csldrSmartVolume.IsEnabled = ckboxTHXSmartVolume.IsChecked == true && (pMode == (uint)THX_DynamX_SVM_MODE.THX_DynamX_SVM_MODE_NORMAL);
+                    csldrSmartVolume.tblkValue.Foreground = ckboxTHXSmartVolume.IsChecked == true ? MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundBrush") : MeltazoUtil.GetResourceSolidColorBrush("TextBoxForegroundDisableBrush");
                     txtTHXSmartVolume.Foreground = csldrSmartVolume.tblkValue.Foreground;
-                    imgSmrtVolBkg.IsEnabled = ckboxTHXSmartVolume.IsChecked.GetValueOrDefault() && ckboxTHXSmartVolume.IsChecked.HasValue;
+                    imgSmrtVolBkg.IsEnabled = ckboxTHXSmartVolume.IsChecked == true;
                 }
                 else
                     gridTHXSVMode.IsEnabled = false;
@@ -855,32 +855,32 @@ namespace Meltazo
         private void btnTHXPower_Click(object sender, RoutedEventArgs e)
         {
             // An indeterminate checkbox state counts as off.
-            MalCtrl.SetParamBool(masterOnOffContrlID, btnTHXPower.IsChecked.GetValueOrDefault() && btnTHXPower.IsChecked.HasValue);
+            MalCtrl.SetParamBool(masterOnOffContrlID, btnTHXPower.IsChecked == true);
         }
 
         private void ckboxTHXSurround_Click(object sender, RoutedEventArgs e)
         {
-            MalCtrl.SetParamBool(MeltazoControlID.THXSurroundEnable, ckboxTHXSurround.IsChecked.GetValueOrDefault() && ckboxTHXSurround.IsChecked.HasValue);
+            MalCtrl.SetParamBool(MeltazoControlID.THXSurroundEnable, ckboxTHXSurround.IsChecked == true);
         }
 
         private void ckboxTHXCrystallizer_Click(object sender, RoutedEventArgs e)
         {
-            MalCtrl.SetParamBool(MeltazoControlID.THXCrystalEnable, ckboxTHXCrystallizer.IsChecked.GetValueOrDefault() && ckboxTHXCrystallizer.IsChecked.HasValue);
+            MalCtrl.SetParamBool(MeltazoControlID.THXCrystalEnable, ckboxTHXCrystallizer.IsChecked == true);
         }
 
         private void ckboxTHXBass_Click(object sender, RoutedEventArgs e)
         {
-            MalCtrl.SetParamBool(MeltazoControlID.THXBassEnable, ckboxTHXBass.IsChecked.GetValueOrDefault() && ckboxTHXBass.IsChecked.HasValue);
+            MalCtrl.SetParamBool(MeltazoControlID.THXBassEnable, ckboxTHXBass.IsChecked == true);
         }
 
         private void ckboxTHXSmartVolume_Click(object sender, RoutedEventArgs e)
         {
-            MalCtrl.SetParamBool(MeltazoControlID.THXSmrtVolEnable, ckboxTHXSmartVolume.IsChecked.GetValueOrDefault() && ckboxTHXSmartVolume.IsChecked.HasValue);
+            MalCtrl.SetParamBool(MeltazoControlID.THXSmrtVolEnable, ckboxTHXSmartVolume.IsChecked == true);
         }
 
         private void ckboxTHXDialogPlus_Click(object sender, RoutedEventArgs e)
         {
-            MalCtrl.SetParamBool(MeltazoControlID.THXDlgPlusEnable, ckboxTHXDialogPlus.IsChecked.GetValueOrDefault() && ckboxTHXDialogPlus.IsChecked.HasValue);
+            MalCtrl.SetParamBool(MeltazoControlID.THXDlgPlusEnable, ckboxTHXDialogPlus.IsChecked == true);
         }
 
         // Surround
@@ -890,9 +890,9 @@ namespace Meltazo
             // handlers create the window on demand through EffectWindow.
             if (winTHXEffect != null)
             {
-                csldrSurround.IsEnabled = ckboxTHXSurround.IsChecked.GetValueOrDefault() && ckboxTHXSurround.IsChecked.HasValue;
-                imgSurroundBkg.IsEnabled = ckboxTHXSurround.IsChecked.GetValueOrDefault() && ckboxTHXSurround.IsChecked.HasValue;
-                EffectWindow.SetSurroundEnable(ckboxTHXSurround.IsChecked.GetValueOrDefault() && ckboxTHXSurround.IsChecked.HasValue);
+                csldrSurround.IsEnabled = ckboxTHXSurround.IsChecked == true;
+                imgSurroundBkg.IsEnabled = ckboxTHXSurround.IsChecked == true;
+                EffectWindow.SetSurroundEnable(ckboxTHXSurround.IsChecked == true);
             }
         }
 
@@ -900,33 +900,33 @@ namespace Meltazo
 
         private void ckboxTHXCrystallizer_Checked(object sender, RoutedEventArgs e)
         {
-            csldrCrystallizer.IsEnabled = ckboxTHXCrystallizer.IsChecked.GetValueOrDefault() && ckboxTHXCrystallizer.IsChecked.HasValue;
-            imgCrystalizerBkg.IsEnabled = ckboxTHXCrystallizer.IsChecked.GetValueOrDefault() && ckboxTHXCrystallizer.IsChecked.HasValue;
-            EffectWindow.SetCrystalizerEnable(ckboxTHXCrystallizer.IsChecked.GetValueOrDefault() && ckboxTHXCrystallizer.IsChecked.HasValue);
+            csldrCrystallizer.IsEnabled = ckboxTHXCrystallizer.IsChecked == true;
+            imgCrystalizerBkg.IsEnabled = ckboxTHXCrystallizer.IsChecked == true;
+            EffectWindow.SetCrystalizerEnable(ckboxTHXCrystallizer.IsChecked == true);
         }
 
         // XBass
 
         private void ckboxTHXBass_Checked(object sender, RoutedEventArgs e)
         {
-            csldrBass.IsEnabled = ckboxTHXBass.IsChecked.GetValueOrDefault() && ckboxTHXBass.IsChecked.HasValue;
-            imgBassBkg.IsEnabled = ckboxTHXBass.IsChecked.GetValueOrDefault() && ckboxTHXBass.IsChecked.HasValue;
-            EffectWindow.SetXbassEnable(ckboxTHXBass.IsChecked.GetValueOrDefault() && ckboxTHXBass.IsChecked.HasValue);
+            csldrBass.IsEnabled = ckboxTHXBass.IsChecked == true;
+            imgBassBkg.IsEnabled = ckboxTHXBass.IsChecked == true;
+            EffectWindow.SetXbassEnable(ckboxTHXBass.IsChecked == true);
         }
 
         // Smart Volume
 
         private void ckboxTHXSmartVolume_Checked(object sender, RoutedEventArgs e)
         {
-            gridTHXSVMode.IsEnabled = ckboxTHXSmartVolume.IsChecked.GetValueOrDefault() && ckboxTHXSmartVolume.IsChecked.HasValue;
+            gridTHXSVMode.IsEnabled = ckboxTHXSmartVolume.IsChecked == true;
             // The Smart Volume level dial is only adjustable in Normal mode. Loud and Night keep
             // it disabled even while the effect is on.
-            csldrSmartVolume.IsEnabled = ckboxTHXSmartVolume.IsChecked.GetValueOrDefault() && ckboxTHXSmartVolume.IsChecked.HasValue && rbtnTHXSVNormal.IsChecked.GetValueOrDefault() && rbtnTHXSVNormal.IsChecked.HasValue;
-            imgSmrtVolBkg.IsEnabled = ckboxTHXSmartVolume.IsChecked.GetValueOrDefault() && ckboxTHXSmartVolume.IsChecked.HasValue;
-            EffectWindow.SetSmartVolumeEnable(ckboxTHXSmartVolume.IsChecked.GetValueOrDefault() && ckboxTHXSmartVolume.IsChecked.HasValue);
+            csldrSmartVolume.IsEnabled = ckboxTHXSmartVolume.IsChecked == true && rbtnTHXSVNormal.IsChecked == true;
+            imgSmrtVolBkg.IsEnabled = ckboxTHXSmartVolume.IsChecked == true;
+            EffectWindow.SetSmartVolumeEnable(ckboxTHXSmartVolume.IsChecked == true);
             if (MeltazoUtil.IsInternalTest())
             {
-                gridTHXSVMode.IsEnabled = ckboxTHXSmartVolume.IsChecked.GetValueOrDefault() && ckboxTHXSmartVolume.IsChecked.HasValue;
+                gridTHXSVMode.IsEnabled = ckboxTHXSmartVolume.IsChecked == true;
             }
         }
 
@@ -934,9 +934,9 @@ namespace Meltazo
 
         private void ckboxTHXDialogPlus_Checked(object sender, RoutedEventArgs e)
         {
-            csldrDialogPlus.IsEnabled = ckboxTHXDialogPlus.IsChecked.GetValueOrDefault() && ckboxTHXDialogPlus.IsChecked.HasValue;
-            imgDlgPlusBkg.IsEnabled = ckboxTHXDialogPlus.IsChecked.GetValueOrDefault() && ckboxTHXDialogPlus.IsChecked.HasValue;
-            EffectWindow.SetDialogPlusEnable(ckboxTHXDialogPlus.IsChecked.GetValueOrDefault() && ckboxTHXDialogPlus.IsChecked.HasValue);
+            csldrDialogPlus.IsEnabled = ckboxTHXDialogPlus.IsChecked == true;
+            imgDlgPlusBkg.IsEnabled = ckboxTHXDialogPlus.IsChecked == true;
+            EffectWindow.SetDialogPlusEnable(ckboxTHXDialogPlus.IsChecked == true);
         }
 
         // Smart Volume Mode
@@ -949,11 +949,11 @@ namespace Meltazo
             if (MalCtrl.GetParamInt(MeltazoControlID.THXSmrtVolMode, out pCurrMode))
             {
                 THX_DynamX_SVM_MODE pMode;
-                if (rbtnTHXSVLoud.IsChecked.GetValueOrDefault() && rbtnTHXSVLoud.IsChecked.HasValue)
+                if (rbtnTHXSVLoud.IsChecked == true)
                 {
                     pMode = THX_DynamX_SVM_MODE.THX_DynamX_SVM_MODE_LOUD;
                 }
-                else if (rbtnTHXSVNight.IsChecked.GetValueOrDefault() && rbtnTHXSVNight.IsChecked.HasValue)
+                else if (rbtnTHXSVNight.IsChecked == true)
                 {
                     pMode = THX_DynamX_SVM_MODE.THX_DynamX_SVM_MODE_NIGHT;
                 }
@@ -962,7 +962,7 @@ namespace Meltazo
                     pMode = THX_DynamX_SVM_MODE.THX_DynamX_SVM_MODE_NORMAL;
                 }
 
-                csldrSmartVolume.IsEnabled = (pMode == THX_DynamX_SVM_MODE.THX_DynamX_SVM_MODE_NORMAL) && ckboxTHXSmartVolume.IsChecked.GetValueOrDefault() && ckboxTHXSmartVolume.IsChecked.HasValue;
+                csldrSmartVolume.IsEnabled = (pMode == THX_DynamX_SVM_MODE.THX_DynamX_SVM_MODE_NORMAL) && ckboxTHXSmartVolume.IsChecked == true;
                 if ((uint)pMode != pCurrMode)
                 {
                     MalCtrl.SetParamInt(MeltazoControlID.THXSmrtVolMode, (uint)pMode);
@@ -1091,17 +1091,17 @@ namespace Meltazo
         {
             // The handler serves both Checked and Unchecked. An explicit false stops the clip, and
             // checked or indeterminate plays it.
-            if (!(sender as CheckBox).IsChecked.GetValueOrDefault() && (sender as CheckBox).IsChecked.HasValue)
+            if ((sender as CheckBox).IsChecked == false)
                 PlayAudio(false, GameDemoFileName);
             else
             {
                 // Unchecking the other previews first keeps one clip at a time. Their Unchecked
                 // handlers stop and release the shared player before this clip opens it again.
-                if (ckboxPreviewMovie.IsChecked.GetValueOrDefault() && ckboxPreviewMovie.IsChecked.HasValue)
+                if (ckboxPreviewMovie.IsChecked == true)
                 {
                     ckboxPreviewMovie.IsChecked = false;
                 }
-                if (ckboxPreviewMusic.IsChecked.GetValueOrDefault() && ckboxPreviewMusic.IsChecked.HasValue)
+                if (ckboxPreviewMusic.IsChecked == true)
                 {
                     ckboxPreviewMusic.IsChecked = false;
                 }
@@ -1111,15 +1111,15 @@ namespace Meltazo
 
         private void ckboxPreviewMovie_Checked(object sender, RoutedEventArgs e)
         {
-            if (!(sender as CheckBox).IsChecked.GetValueOrDefault() && (sender as CheckBox).IsChecked.HasValue)
+            if ((sender as CheckBox).IsChecked == false)
                 PlayAudio(false, MovieDemoFileName);
             else
             {
-                if (ckboxPreviewGame.IsChecked.GetValueOrDefault() && ckboxPreviewGame.IsChecked.HasValue)
+                if (ckboxPreviewGame.IsChecked == true)
                 {
                     ckboxPreviewGame.IsChecked = false;
                 }
-                if (ckboxPreviewMusic.IsChecked.GetValueOrDefault() && ckboxPreviewMusic.IsChecked.HasValue)
+                if (ckboxPreviewMusic.IsChecked == true)
                 {
                     ckboxPreviewMusic.IsChecked = false;
                 }
@@ -1129,15 +1129,15 @@ namespace Meltazo
 
         private void ckboxPreviewMusic_Checked(object sender, RoutedEventArgs e)
         {
-            if (!(sender as CheckBox).IsChecked.GetValueOrDefault() && (sender as CheckBox).IsChecked.HasValue)
+            if ((sender as CheckBox).IsChecked == false)
                 PlayAudio(false, MusicDemoFileName);
             else
             {
-                if (ckboxPreviewGame.IsChecked.GetValueOrDefault() && ckboxPreviewGame.IsChecked.HasValue)
+                if (ckboxPreviewGame.IsChecked == true)
                 {
                     ckboxPreviewGame.IsChecked = false;
                 }
-                if (ckboxPreviewMovie.IsChecked.GetValueOrDefault() && ckboxPreviewMovie.IsChecked.HasValue)
+                if (ckboxPreviewMovie.IsChecked == true)
                 {
                     ckboxPreviewMovie.IsChecked = false;
                 }
