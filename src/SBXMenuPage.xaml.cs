@@ -600,7 +600,7 @@ namespace Meltazo
                         {
                             winCTMPlayer.RegisterCTMediaPlayerCallback(CTMediaPlayerCallback);
 
-                            bool bRet = winCTMPlayer.OpenURL(THXDemoFilename);
+                            winCTMPlayer.OpenURL(THXDemoFilename);
                             // The file was just opened, so a pending reopen request from a removed
                             // device is already satisfied.
                             bForceReopenUrl = false;
