@@ -95,7 +95,7 @@ namespace Meltazo
                 ProfileBox.MinWidth = 160;
                 ProfileBox.Items.Add("");
                 string ProfileName = MeltazoUtil.GetCurrentUserRegistryKey(MalConst.SubKey_SettingMenu, AInfo.TaskID.ToString(), "");
-                foreach (MeltazoAppSavedProfileInfo Profile in HotKeyInfo.PList)
+                foreach (MeltazoAppSavedProfileInfo Profile in HotKeyInfo.ProfileList)
                     ProfileBox.Items.Add(Profile.DisplayName);
                 ProfileBox.SelectedItem = ProfileBox.Items.Contains(ProfileName) ? ProfileName : "";
                 AddToGrid(ProfileBox, ARow, 2);

@@ -11,7 +11,7 @@ namespace Meltazo
         /// <summary>
         /// The profiles the hot-key dialog offers for the profile tasks.
         /// </summary>
-        public static List<MeltazoAppSavedProfileInfo> PList = new List<MeltazoAppSavedProfileInfo>();
+        public static List<MeltazoAppSavedProfileInfo> ProfileList = new List<MeltazoAppSavedProfileInfo>();
 
         public HotKeyTask TaskID;
         public string EndpointID = "";

@@ -406,7 +406,7 @@ namespace Meltazo
                     // A MainIndex of 0 means the active slot holds no profile that maps to a list
                     // item, so the selection is cleared below.
                     AMainIndex = AFWProfileList[AActiveSlot].MainIndex;
-                    AIsFactoryProfile = MeltazoFWSavedProfileUtil.GetIsFacotryProfile(AMainIndex, AFWProfileList[AActiveSlot].SubIndex);
+                    AIsFactoryProfile = MeltazoFWSavedProfileUtil.GetIsFactoryProfile(AMainIndex, AFWProfileList[AActiveSlot].SubIndex);
                 }
                 
                 if (AMainIndex == 0)
@@ -906,7 +906,7 @@ namespace Meltazo
                         // positions in the enumerated preset list, so preset 3 is APresetList[2].
                         if (ActivePreset == 0)
                         {
-                            txtInfoEQValue.Text = MeltazoUtil.GetCustomPresentName();
+                            txtInfoEQValue.Text = MeltazoUtil.GetCustomPresetName();
                         }
                         else
                         {
@@ -943,7 +943,7 @@ namespace Meltazo
                         // Uses the same 1-based preset rule as the equalizer; 0 means custom.
                         if (ActivePreset == 0)
                         {
-                            txtInfoVoiceFxValue.Text = MeltazoUtil.GetCustomPresentName();
+                            txtInfoVoiceFxValue.Text = MeltazoUtil.GetCustomPresetName();
                         }
                         else
                         {

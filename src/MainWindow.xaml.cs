@@ -3833,7 +3833,7 @@ namespace Meltazo
                     if (GetFirmwareVersion(AFWID, ref Version, ref DeviceName, ref SerialNumber))
                     {
                         FWUpdateManager.SetDeviceName(DeviceName);
-                        FWUpdateManager.SetSerialNumer(SerialNumber);
+                        FWUpdateManager.SetSerialNumber(SerialNumber);
                         FWUpdateManager.CheckFirmwareUpdate(Version, false);
                     }
                 }
@@ -4514,7 +4514,7 @@ namespace Meltazo
                 Util.PrintDebug("Current FW version= " + Version);
                 FWUpdateManager.SetFirmwareID(FWID);
                 FWUpdateManager.SetDeviceName(DeviceName);
-                FWUpdateManager.SetSerialNumer(SerialNumber);
+                FWUpdateManager.SetSerialNumber(SerialNumber);
 
                 UpdateCheckStatus Result = FWUpdateManager.CheckFirmwareUpdate(Version, false);
                 if (Result == UpdateCheckStatus.UpdateIsAvailable)

@@ -794,7 +794,7 @@ namespace Meltazo
             if( name == "" ) //Not in saved list
             {
                 // Name shown when custom.
-                name = MeltazoUtil.GetCustomPresentName();
+                name = MeltazoUtil.GetCustomPresetName();
             }
 
             return name;
@@ -2120,7 +2120,7 @@ namespace Meltazo
             ReplaceHashListKeyWithDecimalCheck(AHashList, strXMLEqualizer + "_" + strXMLBand9, MeltazoControlID.EqualizerBand9);
             ReplaceHashListKeyWithDecimalCheck(AHashList, strXMLEqualizer + "_" + strXMLBand10, MeltazoControlID.EqualizerBand10);
             ReplaceHashListKeyWithDecimalCheck(AHashList, strXMLVoiceFX + "_" + strXMLPitch, MeltazoControlID.MicVoiceFXPitch);
-            ReplaceHashListKeyWithDecimalCheck(AHashList, strXMLVoiceFX + "_" + strXMLFormants, MeltazoControlID.MicVoiceFXFormats);
+            ReplaceHashListKeyWithDecimalCheck(AHashList, strXMLVoiceFX + "_" + strXMLFormants, MeltazoControlID.MicVoiceFXFormants);
             ReplaceHashListKeyWithDecimalCheck(AHashList, strXMLVoiceFX + "_" + strXMLF1, MeltazoControlID.MicVoiceFXF1);
             ReplaceHashListKeyWithDecimalCheck(AHashList, strXMLVoiceFX + "_" + strXMLF2, MeltazoControlID.MicVoiceFXF2);
             ReplaceHashListKeyWithDecimalCheck(AHashList, strXMLVoiceFX + "_" + strXMLF3, MeltazoControlID.MicVoiceFXF3);
@@ -2168,7 +2168,7 @@ namespace Meltazo
 
             if (CheckIDModified(AHashList, MeltazoControlID.MicVoiceFXEnable)) return false;
             if (CheckIDModified(AHashList, MeltazoControlID.MicVoiceFXPitch)) return false;
-            if (CheckIDModified(AHashList, MeltazoControlID.MicVoiceFXFormats)) return false;
+            if (CheckIDModified(AHashList, MeltazoControlID.MicVoiceFXFormants)) return false;
             if (CheckIDModified(AHashList, MeltazoControlID.MicVoiceFXF1)) return false;
             if (CheckIDModified(AHashList, MeltazoControlID.MicVoiceFXF2)) return false;
             if (CheckIDModified(AHashList, MeltazoControlID.MicVoiceFXF3)) return false;
@@ -2425,7 +2425,7 @@ namespace Meltazo
             // The preset is set before its parameters so that the saved values override it.
             SetMeltazoValueAsPreset(AHashList, MeltazoControlID.MicVoiceFXActivePreset);
             SetMeltazoValueAsFloat(AHashList, MeltazoControlID.MicVoiceFXPitch);
-            SetMeltazoValueAsFloat(AHashList, MeltazoControlID.MicVoiceFXFormats);
+            SetMeltazoValueAsFloat(AHashList, MeltazoControlID.MicVoiceFXFormants);
             SetMeltazoValueAsFloat(AHashList, MeltazoControlID.MicVoiceFXF1);
             SetMeltazoValueAsFloat(AHashList, MeltazoControlID.MicVoiceFXF2);
             SetMeltazoValueAsFloat(AHashList, MeltazoControlID.MicVoiceFXF3);
@@ -2649,7 +2649,7 @@ namespace Meltazo
                     pNode.SetAttribute(strXMLPreset, Convert.ToString(nVal));
                 if (MalCtrl.GetParamFloat(MeltazoControlID.MicVoiceFXPitch, out fVal))
                     pNode.SetAttribute(strXMLPitch, Convert.ToString(fVal, CultureInfo.InvariantCulture));
-                if (MalCtrl.GetParamFloat(MeltazoControlID.MicVoiceFXFormats, out fVal))
+                if (MalCtrl.GetParamFloat(MeltazoControlID.MicVoiceFXFormants, out fVal))
                     pNode.SetAttribute(strXMLFormants, Convert.ToString(fVal, CultureInfo.InvariantCulture));
                 if (MalCtrl.GetParamFloat(MeltazoControlID.MicVoiceFXF1, out fVal))
                     pNode.SetAttribute(strXMLF1, Convert.ToString(fVal, CultureInfo.InvariantCulture));
@@ -2861,7 +2861,7 @@ namespace Meltazo
             PrepareMiscellaneousSingleCommand(AHashList, MeltazoControlID.MicVoiceFXF2, ref AMiscellaneousCommandList);
             PrepareMiscellaneousSingleCommand(AHashList, MeltazoControlID.MicVoiceFXF3, ref AMiscellaneousCommandList);
             PrepareMiscellaneousSingleCommand(AHashList, MeltazoControlID.MicVoiceFXPitch, ref AMiscellaneousCommandList);
-            PrepareMiscellaneousSingleCommand(AHashList, MeltazoControlID.MicVoiceFXFormats, ref AMiscellaneousCommandList);
+            PrepareMiscellaneousSingleCommand(AHashList, MeltazoControlID.MicVoiceFXFormants, ref AMiscellaneousCommandList);
             PrepareMiscellaneousSingleCommand(AHashList, MeltazoControlID.MicVoiceFXVariability, ref AMiscellaneousCommandList);
             PrepareMiscellaneousSingleCommand(AHashList, MeltazoControlID.MicVoiceFXQuiver, ref AMiscellaneousCommandList);
             PrepareMiscellaneousSingleCommand(AHashList, MeltazoControlID.MicVoiceFXModulation, ref AMiscellaneousCommandList);

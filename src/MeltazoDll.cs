@@ -350,7 +350,7 @@ namespace Meltazo
         MicVoiceFXSavePreset = 10105,
         MicVoiceFXRemovePreset = 10106,
         MicVoiceFXPitch = 10107,
-        MicVoiceFXFormats = 10108,
+        MicVoiceFXFormants = 10108,
         MicVoiceFXF1 = 10109,
         MicVoiceFXF2 = 10110,
         MicVoiceFXF3 = 10111,

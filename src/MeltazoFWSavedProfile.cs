@@ -103,7 +103,7 @@ namespace Meltazo
 		{
 			if (bSetCustom)
 			{
-				strCurrentFWSavedProfileName = MeltazoUtil.GetCustomPresentName();
+				strCurrentFWSavedProfileName = MeltazoUtil.GetCustomPresetName();
 			}
 			else
 			{
@@ -655,7 +655,7 @@ namespace Meltazo
 				}
 				if (sName == "")
 				{
-					sName = MeltazoUtil.GetCustomPresentName();
+					sName = MeltazoUtil.GetCustomPresetName();
 				}
 			}
 

@@ -21,7 +21,7 @@ namespace Meltazo
         /// ASubIndex has no effect on the result; only MainIndex decides. MainIndex 0 and anything
         /// from 127 up, including 0xFFFFFFFF, are not factory profiles.
         /// </summary>
-        public static Boolean GetIsFacotryProfile(UInt32 AMainIndex, UInt32 ASubIndex)
+        public static Boolean GetIsFactoryProfile(UInt32 AMainIndex, UInt32 ASubIndex)
         {
             Boolean returnValue = false;
             if ((AMainIndex > 0) && (AMainIndex <= 126))
@@ -50,7 +50,7 @@ namespace Meltazo
                     case 0: // User Custom Profile
                         // MainIndex 0 takes its name from the custom preset name rather than a
                         // resource string, unlike every other entry.
-                        returnValue = MeltazoUtil.GetCustomPresentName();
+                        returnValue = MeltazoUtil.GetCustomPresetName();
                         break;
 
                     case 1: // Device Music Profile

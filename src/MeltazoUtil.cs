@@ -258,7 +258,7 @@ namespace Meltazo
         /// <summary>
         /// The name shown for settings that match no saved preset or profile.
         /// </summary>
-        public static string GetCustomPresentName()
+        public static string GetCustomPresetName()
         {
             return GetResourceString("resStrCustom");
         }
@@ -294,7 +294,7 @@ namespace Meltazo
             return "";
         }
 
-        public static bool IsBuildInSpeakers(uint ASpkConfig)
+        public static bool IsBuiltInSpeakers(uint ASpkConfig)
         {
             return ASpkConfig == SpkConfigBuiltInSpeakers;
         }

@@ -167,7 +167,7 @@ namespace Meltazo
             // Item 0 is the custom setting and item N is the 1-based preset N, so the selected
             // index is the preset ID.
             cboxPreset.Items.Clear();
-            cboxPreset.Items.Add(MeltazoUtil.GetCustomPresentName());
+            cboxPreset.Items.Add(MeltazoUtil.GetCustomPresetName());
             foreach (stEnumPresetData APreset in PresetList)
                 cboxPreset.Items.Add(Util.ConvertToUnicodeString(APreset.presetInfo.presetName));
         }

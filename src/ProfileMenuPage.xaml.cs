@@ -920,7 +920,7 @@ namespace Meltazo
                     {
                         if (APresetID == 0)
                         {
-                            txtInfoEQValue.Text = MeltazoUtil.GetCustomPresentName();
+                            txtInfoEQValue.Text = MeltazoUtil.GetCustomPresetName();
                         }
                         else
                         {

@@ -136,7 +136,7 @@ namespace Meltazo
 		#region UI Event Callback
 
 		/// <summary>
-		/// Refreshes HotKeyInfo.PList before the dialog opens, so the dialog can offer the current
+		/// Refreshes HotKeyInfo.ProfileList before the dialog opens, so the dialog can offer the current
 		/// profiles. Any exception from the dialog is swallowed and reported as false.
 		/// </summary>
 		private bool ConfigureScoutHotKey()
@@ -145,7 +145,7 @@ namespace Meltazo
 
 			if (MalProfileMgr != null)
 			{
-				HotKeyInfo.PList = MalProfileMgr.GetProfileList();
+				HotKeyInfo.ProfileList = MalProfileMgr.GetProfileList();
 			}
 
 			HotKeyDialog hkDlg = new HotKeyDialog(MalProfileMgr);

@@ -964,7 +964,7 @@ namespace Meltazo
                 ComboBoxItem item = (ComboBoxItem)cboxSelectSpeaker.SelectedItem;
                 if (item != null)
                 {
-                    if (MeltazoUtil.IsBuildInSpeakers(Convert.ToUInt32(item.Tag)))
+                    if (MeltazoUtil.IsBuiltInSpeakers(Convert.ToUInt32(item.Tag)))
                     {
                         // Switch to speaker and headphone will also change this
                         // It depends on user setting, but we dont allow user to change freq anymore

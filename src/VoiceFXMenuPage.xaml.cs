@@ -13,7 +13,7 @@ namespace Meltazo
 
         private static MeltazoControlID[] ParamIDs =
         {
-            MeltazoControlID.MicVoiceFXPitch, MeltazoControlID.MicVoiceFXFormats,
+            MeltazoControlID.MicVoiceFXPitch, MeltazoControlID.MicVoiceFXFormants,
             MeltazoControlID.MicVoiceFXF1, MeltazoControlID.MicVoiceFXF2, MeltazoControlID.MicVoiceFXF3,
             MeltazoControlID.MicVoiceFXQuiver, MeltazoControlID.MicVoiceFXModulation, MeltazoControlID.MicVoiceFXVariability
         };

@@ -165,7 +165,7 @@ namespace Meltazo
             deviceName = ADeviceName;
         }
 
-        public static void SetSerialNumer(string ASerialNumber)
+        public static void SetSerialNumber(string ASerialNumber)
         {
             serialNumber = ASerialNumber;
         }

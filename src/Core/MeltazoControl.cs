@@ -62,7 +62,7 @@ namespace Meltazo
             MapIDs(MeltazoControlID.BatteryInfo, 3, _etFeature.eFeature_System_Battery, 0);
             MapPresets(MeltazoControlID.MicVoiceFXEnable, MeltazoControlID.MicVoiceFXActivePreset, _etFeature.eFeature_Effects_VIP_VoiceFX);
             MapIDs(MeltazoControlID.MicVoiceFXPitch, 1, _etFeature.eFeature_Effects_VIP_VoiceFX, (uint)_etParamVIP_VoiceFX.eParamVIP_VoiceFX_PitchMod);
-            MapIDs(MeltazoControlID.MicVoiceFXFormats, 1, _etFeature.eFeature_Effects_VIP_VoiceFX, (uint)_etParamVIP_VoiceFX.eParamVIP_VoiceFX_EnvelopeMod);
+            MapIDs(MeltazoControlID.MicVoiceFXFormants, 1, _etFeature.eFeature_Effects_VIP_VoiceFX, (uint)_etParamVIP_VoiceFX.eParamVIP_VoiceFX_EnvelopeMod);
             MapIDs(MeltazoControlID.MicVoiceFXF1, 3, _etFeature.eFeature_Effects_VIP_VoiceFX, (uint)_etParamVIP_VoiceFX.eParamVIP_VoiceFX_FormantFreq1);
             MapIDs(MeltazoControlID.MicVoiceFXQuiver, 1, _etFeature.eFeature_Effects_VIP_VoiceFX, (uint)_etParamVIP_VoiceFX.eParamVIP_VoiceFX_QuiverDepth);
             MapIDs(MeltazoControlID.MicVoiceFXModulation, 1, _etFeature.eFeature_Effects_VIP_VoiceFX, (uint)_etParamVIP_VoiceFX.eParamVIP_VoiceFX_ContourDepth);
