@@ -275,17 +275,17 @@ namespace Meltazo
 
         private void InitializeBass()
         {
-            double p_dMin, p_dMax, p_dMaster, p_dDefault;
-            uint p_uiSampleSize;
+            double p_dValue, p_dMin, p_dMax, p_dStepSize;
+            uint p_uiParamType;
 
             MeltazoUtil.ValidateControl(MeltazoControlID.THXBassEnable, gridTHXBass);
             if (gridTHXBass.Visibility == System.Windows.Visibility.Visible)
             {
-                if (MalCtrl.GetParamInfoRange(MeltazoControlID.THXBassValue, out p_dMin, out p_dMax, out p_dMaster, out p_dDefault, out p_uiSampleSize))
+                if (MalCtrl.GetParamInfoRange(MeltazoControlID.THXBassValue, out p_dValue, out p_dMin, out p_dMax, out p_dStepSize, out p_uiParamType))
                 {
-                    // p_dMaster decides the bass scale. If the query fails, flBassMax keeps its
+                    // p_dMax decides the bass scale. If the query fails, flBassMax keeps its
                     // last value, which starts at 1.
-                    flBassMax = p_dMaster;
+                    flBassMax = p_dMax;
                 }
 
                 MeltazoUtil.InitializeSlider(MeltazoControlID.THXBassValue, csldrBass);
@@ -995,7 +995,7 @@ namespace Meltazo
 
         private void csldrBass_ValueChanged(object sender, RoutedPropertyChangedEventArgs<int> e)
         {
-            // flBassMax holds the "master" value from GetParamInfoRange. When it is 1 the bass
+            // flBassMax holds the maximum from GetParamInfoRange. When it is 1 the bass
             // parameter is a 0..1 fraction and the dial shows hundredths (0.35 gives 35). Any
             // other value means the dial value is sent to the device as is.
             if (flBassMax == 1)
