@@ -28,14 +28,14 @@ namespace Meltazo
         #region Platform info Setup
 
         private const string ProjectIniFile = "CTGA.ini";
-        private const string m_dTAG = "CTGA";
+        private const string m_strTAG = "CTGA";
 
         /// <summary>
         /// The provider and manager are built once and reused by later StartTracking calls until
         /// ReleaseTracker clears them. The tracker itself is fetched again on every start.
         /// </summary>
         private static TrackerManager trackerManager=null;
-        private static PlatformInfoProvider platforminfoProvider=null;
+        private static PlatformInfoProvider platformInfoProvider=null;
         private static Tracker theTracker=null;
 
         private static bool IsTracking = false;
@@ -186,7 +186,7 @@ namespace Meltazo
             }
 
             // at the first time, print out a timestamp
-            Trace.WriteLineIf(m_bDebug, "\n\r\n\r[" + System.DateTime.Now.ToString() + " " + m_AppTitle + "]", m_dTAG);
+            Trace.WriteLineIf(m_bDebug, "\n\r\n\r[" + System.DateTime.Now.ToString() + " " + m_AppTitle + "]", m_strTAG);
             Trace.Flush();
 
             // Restarting closes the current tracker first. A null or empty ID therefore leaves
@@ -198,12 +198,12 @@ namespace Meltazo
             {
                 // Built only on the first start. Client ID, user agent, language and viewport are
                 // fixed then. Only ScreenResolution is updated later, by SetScreenRect.
-                if (platforminfoProvider == null)
+                if (platformInfoProvider == null)
                 {
                     // ViewPortResolution needs a WPF Application with a MainWindow. A missing
                     // window ends in the catch below with tracking off. The main window sizes to
                     // its content, so its Width stays NaN: the actual size is read.
-                    platforminfoProvider = new PlatformInfoProvider()
+                    platformInfoProvider = new PlatformInfoProvider()
                     {
                         AnonymousClientId = GetUniqueTrackerUserID(),
                         ScreenColorDepthBits = GetScreenColorDepthBits(),
@@ -214,12 +214,12 @@ namespace Meltazo
                     };
 
                     // EventHandler Schedule for Future
-                    platforminfoProvider.ScreenResolutionChanged += OnScreenResolutionChanged;
+                    platformInfoProvider.ScreenResolutionChanged += OnScreenResolutionChanged;
                 }
 
                 if (trackerManager == null)
                 {
-                    trackerManager = new TrackerManager(platforminfoProvider);
+                    trackerManager = new TrackerManager(platformInfoProvider);
                 }
 
                 theTracker = trackerManager.GetTracker(ATrackID);
@@ -230,7 +230,7 @@ namespace Meltazo
                 theTracker.AppId      = m_AppID;
                 theTracker.AppVersion = m_AppVersion;
 
-                Trace.WriteLineIf(m_bDebug, "Start Tracking: " + ATrackID, m_dTAG);
+                Trace.WriteLineIf(m_bDebug, "Start Tracking: " + ATrackID, m_strTAG);
                 Trace.Flush();
 
                 // Reached only when nothing above threw, so IsTracking is false after any failure.
@@ -238,7 +238,7 @@ namespace Meltazo
             }
             catch (Exception ex)
             {
-                Trace.WriteLineIf(m_bDebug, "Start Tracking Error: " + ex.ToString(), m_dTAG);
+                Trace.WriteLineIf(m_bDebug, "Start Tracking Error: " + ex.ToString(), m_strTAG);
                 Trace.Flush();
             }
         }
@@ -264,7 +264,7 @@ namespace Meltazo
         {
             theTracker = null;
             trackerManager = null;
-            platforminfoProvider = null;
+            platformInfoProvider = null;
         }
 
         /// <summary>
@@ -280,7 +280,7 @@ namespace Meltazo
             }
             catch (Exception ex)
             {
-                Trace.WriteLineIf(m_bDebug, "Error when getting primary screen bits per pixel: " + ex.ToString(), m_dTAG);
+                Trace.WriteLineIf(m_bDebug, "Error when getting primary screen bits per pixel: " + ex.ToString(), m_strTAG);
             }
 
             return colorDepthBits;
@@ -291,7 +291,7 @@ namespace Meltazo
         /// </summary>
         static void OnScreenResolutionChanged(Object sender, EventArgs e)
         {
-            Trace.WriteLineIf(m_bDebug, e.ToString(), m_dTAG);
+            Trace.WriteLineIf(m_bDebug, e.ToString(), m_strTAG);
         }
 
         #region Assign App Info
@@ -332,8 +332,8 @@ namespace Meltazo
             // in later hits.
             m_ScreenRect = AScreenRect;
 
-            if (platforminfoProvider != null)
-                platforminfoProvider.ScreenResolution = new Dimensions(m_ScreenRect.Width, m_ScreenRect.Height);
+            if (platformInfoProvider != null)
+                platformInfoProvider.ScreenResolution = new Dimensions(m_ScreenRect.Width, m_ScreenRect.Height);
         }
 
         /// <summary>
@@ -382,7 +382,7 @@ namespace Meltazo
             }
             catch (Exception ex)
             {
-                Trace.WriteLineIf(m_bDebug, "Error when getting OS version: " + ex.ToString(), m_dTAG);
+                Trace.WriteLineIf(m_bDebug, "Error when getting OS version: " + ex.ToString(), m_strTAG);
             }
 
             return os;
@@ -408,7 +408,7 @@ namespace Meltazo
             }
             catch (Exception ex)
             {
-                Trace.WriteLineIf(m_bDebug, "Error when getting user agent: " + ex.ToString(), m_dTAG);
+                Trace.WriteLineIf(m_bDebug, "Error when getting user agent: " + ex.ToString(), m_strTAG);
             }
 
             // On failure this returns whatever the buffer holds, which is an empty string if the
@@ -550,7 +550,7 @@ namespace Meltazo
 
             theTracker.SendEvent(ACategory, AAction, ALabel, AValue);
 
-            Trace.WriteLineIf(m_bDebug, String.Format("SendEvent: \"{0}\" / \"{1}\" / \"{2}\" / \"{3}\"", ACategory, AAction, ALabel, AValue), m_dTAG);
+            Trace.WriteLineIf(m_bDebug, String.Format("SendEvent: \"{0}\" / \"{1}\" / \"{2}\" / \"{3}\"", ACategory, AAction, ALabel, AValue), m_strTAG);
             Trace.Flush();
         }
 
@@ -563,7 +563,7 @@ namespace Meltazo
 
             theTracker.SendView(AScreenName);
 
-            Trace.WriteLineIf(m_bDebug, "SendView: " + AScreenName, m_dTAG);
+            Trace.WriteLineIf(m_bDebug, "SendView: " + AScreenName, m_strTAG);
             Trace.Flush();
         }
 
@@ -598,7 +598,7 @@ namespace Meltazo
                     LastUsedSinceDays = 0;
                 }
 
-                Trace.WriteLineIf(m_bDebug, "Last used since " + nTmpLastUsedSinceDays.ToString() + " days ago\n\r", m_dTAG);
+                Trace.WriteLineIf(m_bDebug, "Last used since " + nTmpLastUsedSinceDays.ToString() + " days ago\n\r", m_strTAG);
                 Trace.Flush();
             }
             catch

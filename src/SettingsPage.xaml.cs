@@ -1776,7 +1776,7 @@ namespace Meltazo
                     BassRedirectionOnOff = false;
                 ckBassRedirection.IsChecked = false;
                 ckBassRedirection.IsEnabled = false;
-                TestRoundSpeakerThread = new Thread(new ThreadStart(TestRoundSpeakerthreadRun));
+                TestRoundSpeakerThread = new Thread(new ThreadStart(TestRoundSpeakerThreadRun));
                 TestRoundSpeakerThread.Start();
             }
             else
@@ -1789,7 +1789,7 @@ namespace Meltazo
             }
         }
 
-        private void TestRoundSpeakerthreadRun()
+        private void TestRoundSpeakerThreadRun()
         {
             // The starting value is not 0, so the first index read always triggers an image
             // update.
